@@ -1,0 +1,34 @@
+/*
+ * Registers the mod with BepInEx; loading only logs, while unloading tears down the damage-number
+ * host, which the display otherwise creates on first use.
+ */
+using BepInEx;
+using BepInEx.Unity.IL2CPP;
+
+namespace Midenor.DamageNumbers;
+
+[BepInPlugin(PluginGuid, PluginName, PluginVersion)]
+public class DamageNumbersPlugin : BasePlugin
+{
+    /// <summary>
+    /// The GUID also tags the display's warning log lines.
+    /// </summary>
+    public const string PluginGuid = "com.midenor.damagenumbers";
+    public const string PluginName = "Midenor Damage Numbers";
+    public const string PluginVersion = "1.0.0";
+
+    public override void Load()
+    {
+        Log.LogInfo($"{PluginGuid} {PluginVersion} loaded");
+    }
+
+    /// <summary>
+    /// Removes the display host so that a later Load creates a fresh one.
+    /// </summary>
+    public override bool Unload()
+    {
+        DamageNumbersDisplay.DestroyHost();
+        Log.LogInfo($"{PluginGuid} unloaded");
+        return true;
+    }
+}

@@ -1,0 +1,8 @@
+/*
+ * Declares an empty internal static class in the mod's namespace.
+ */
+namespace PeePeeMod;
+
+internal static class PeeNet
+{
+}

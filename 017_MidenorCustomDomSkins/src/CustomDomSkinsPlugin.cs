@@ -1,0 +1,28 @@
+/*
+ * Registers the plugin with BepInEx. Nothing happens at load; on unload, every skin this mod
+ * swapped in is put back before the base unload runs.
+ */
+using BepInEx;
+using BepInEx.Unity.IL2CPP;
+
+namespace Midenor.CustomDomSkins
+{
+    [BepInPlugin(PluginGuid, PluginName, PluginVersion)]
+    public class CustomDomSkinsPlugin : BasePlugin
+    {
+        public const string PluginGuid = "com.midenor.customdomskins";
+        public const string PluginName = "Midenor Custom DOM Skins";
+        public const string PluginVersion = "1.0.0";
+
+        public override void Load()
+        {
+        }
+
+        public override bool Unload()
+        {
+            // Runs before base.Unload so the originals return while the plugin is still loaded.
+            DomSkinReplacer.Restore();
+            return base.Unload();
+        }
+    }
+}
