@@ -5,39 +5,92 @@
  * which says whether the fight continues and hands back a ratio, and IsImmune. BossBarStyle
  * gathers sprite names, colours, timing and layout sizes as constants and static readonly fields.
  */
-using BepInEx;
-using BepInEx.Unity.IL2CPP;
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace Midenor.BossHealth
 {
-    /// <summary>
-    /// BepInEx finds and identifies the plugin through this attribute, built from the three
-    /// constants below.
-    /// </summary>
-    [BepInPlugin(PluginGuid, PluginName, PluginVersion)]
-    public class BossHealthPlugin : BasePlugin
-    {
-        /// <summary>
-        /// BepInEx keys plugins by this GUID, so changing it makes the plugin a different one to
-        /// anything that depends on it.
-        /// </summary>
-        public const string PluginGuid = "com.midenor.bosshealth";
-        public const string PluginName = "Midenor Boss Health";
-        public const string PluginVersion = "1.0.0";
-
-        public override void Load() { }
-    }
-
     public class BossHealthDisplay : MonoBehaviour
     {
-        public static BossHealthDisplay Instance { get; }
+        public static BossHealthDisplay Instance { get; private set; }
 
-        public static void ClearFights() { }
+        private static readonly List<Fight> _fights = new();
+        private static Texture2D _white;
+        private GUIStyle _labelStyle;
+
+        private void Awake()
+        {
+            Instance = this;
+        }
+
+        public static void ClearFights() => _fights.Clear();
+
+        private void Update()
+        {
+            if (BossHealthPlugin.ScanEnabled) Scan();
+            for (int i = _fights.Count - 1; i >= 0; i--)
+            {
+                Fight fight = _fights[i];
+                if (!fight.StillGoing(out float ratio)) { _fights.RemoveAt(i); continue; }
+                if (ratio < fight.Ratio) fight.Wait = BossBarStyle.DelaySeconds;
+                fight.Ratio = ratio;
+                if (fight.Wait > 0f) fight.Wait -= Time.deltaTime;
+                else fight.Delay = Mathf.Max(ratio, fight.Delay - BossBarStyle.DelayDrainPerSecond * Time.deltaTime);
+                if (fight.Delay < ratio) fight.Delay = ratio;
+            }
+        }
+
+        private static void Scan()
+        {
+            foreach (AnaBoss boss in FindObjectsOfType<AnaBoss>()) Track(boss, () => new AnaFight(boss));
+            foreach (VesnaBoss boss in FindObjectsOfType<VesnaBoss>()) Track(boss, () => new VesnaFight(boss));
+            foreach (MetalskyBoss boss in FindObjectsOfType<MetalskyBoss>()) Track(boss, () => new MetalskyFight(boss));
+            foreach (TeofanBossBrain brain in FindObjectsOfType<TeofanBossBrain>()) Track(brain, () => new TeofanFight(brain));
+        }
+
+        private static void Track(Object source, System.Func<Fight> create)
+        {
+            foreach (Fight f in _fights) if (f.Source == source) return;
+            Fight fight = create();
+            fight.Source = source;
+            if (fight.StillGoing(out float ratio)) { fight.Ratio = fight.Delay = ratio; _fights.Add(fight); }
+        }
+
+        private void OnGUI()
+        {
+            if (_fights.Count == 0) return;
+            if (_white == null) _white = Texture2D.whiteTexture;
+            _labelStyle ??= new GUIStyle { fontSize = (int)BossBarStyle.LabelFontSize, alignment = TextAnchor.MiddleCenter };
+            _labelStyle.normal.textColor = BossBarStyle.LabelColor;
+            Vector2 size = BossBarStyle.BarSize;
+            float pad = BossBarStyle.TrackPadding;
+            float x = (Screen.width - size.x) * 0.5f;
+            float y = BossBarStyle.TopClearance;
+            Color old = GUI.color;
+            foreach (Fight fight in _fights)
+            {
+                bool immune = fight.IsImmune();
+                GUI.color = BossBarStyle.LabelColor;
+                GUI.Label(new Rect(x, y, size.x, BossBarStyle.LabelHeight), fight.Name, _labelStyle);
+                y += BossBarStyle.LabelHeight;
+                GUI.color = BossBarStyle.BackgroundColor;
+                GUI.DrawTexture(new Rect(x - pad, y - pad, size.x + pad * 2f, size.y + pad * 2f), _white);
+                GUI.color = immune ? BossBarStyle.ImmuneDelayColor : BossBarStyle.DelayColor;
+                GUI.DrawTexture(new Rect(x, y, size.x * fight.Delay, size.y), _white);
+                GUI.color = immune ? BossBarStyle.ImmuneColor : BossBarStyle.HealthColor;
+                GUI.DrawTexture(new Rect(x, y, size.x * fight.Ratio, size.y), _white);
+                y += size.y + pad * 2f + pad;
+            }
+            GUI.color = old;
+        }
 
         private abstract class Fight
         {
             public string Name;
+            public Object Source;
+            public float Ratio = 1f;
+            public float Delay = 1f;
+            public float Wait;
 
             /// <summary>
             /// Because ratio is an out parameter, every override must assign it before returning
@@ -54,73 +107,62 @@ namespace Midenor.BossHealth
         /// </summary>
         private sealed class AnaFight : Fight
         {
-            public AnaFight(AnaBoss boss) { }
+            private readonly AnaBoss _b;
 
-            public override bool StillGoing(out float ratio) => throw null;
+            public AnaFight(AnaBoss boss) { _b = boss; Name = "Ana"; }
 
-            public override bool IsImmune() => throw null;
+            public override bool StillGoing(out float ratio)
+            {
+                ratio = _b != null && _b.MaxHealth > 0f ? Mathf.Clamp01(_b.Health / _b.MaxHealth) : 0f;
+                return _b != null && _b.Health > 0f;
+            }
+
+            public override bool IsImmune() => _b != null && _b.Invulnerable;
         }
 
         private sealed class VesnaFight : Fight
         {
-            public VesnaFight(VesnaBoss boss) { }
+            private readonly VesnaBoss _b;
 
-            public override bool StillGoing(out float ratio) => throw null;
+            public VesnaFight(VesnaBoss boss) { _b = boss; Name = "Vesna"; }
 
-            public override bool IsImmune() => throw null;
+            public override bool StillGoing(out float ratio)
+            {
+                ratio = _b != null && _b.MaxHealth > 0f ? Mathf.Clamp01(_b.Health / _b.MaxHealth) : 0f;
+                return _b != null && _b.Health > 0f;
+            }
+
+            public override bool IsImmune() => _b != null && _b.Invulnerable;
         }
 
         private sealed class MetalskyFight : Fight
         {
-            public MetalskyFight(MetalskyBoss boss) { }
+            private readonly MetalskyBoss _b;
 
-            public override bool StillGoing(out float ratio) => throw null;
+            public MetalskyFight(MetalskyBoss boss) { _b = boss; Name = "Metalsky"; }
 
-            public override bool IsImmune() => throw null;
+            public override bool StillGoing(out float ratio)
+            {
+                ratio = _b != null && _b.MaxHealth > 0f ? Mathf.Clamp01(_b.Health / _b.MaxHealth) : 0f;
+                return _b != null && _b.Health > 0f;
+            }
+
+            public override bool IsImmune() => _b != null && _b.Invulnerable;
         }
 
         private sealed class TeofanFight : Fight
         {
-            public TeofanFight(TeofanBossBrain brain) { }
+            private readonly TeofanBossBrain _b;
 
-            public override bool StillGoing(out float ratio) => throw null;
+            public TeofanFight(TeofanBossBrain brain) { _b = brain; Name = "Teofan"; }
 
-            public override bool IsImmune() => throw null;
+            public override bool StillGoing(out float ratio)
+            {
+                ratio = _b != null && _b.MaxHealth > 0f ? Mathf.Clamp01(_b.Health / _b.MaxHealth) : 0f;
+                return _b != null && !_b.Dead && _b.Health > 0f;
+            }
+
+            public override bool IsImmune() => _b != null && _b.Invulnerable;
         }
-    }
-
-    public static class BossBarStyle
-    {
-        public const string HealthSpriteName = "";
-
-        public const string DelaySpriteName = "";
-
-        public const string BackgroundSpriteName = "";
-
-        public static readonly Color HealthColor;
-
-        public static readonly Color DelayColor;
-
-        public static readonly Color ImmuneColor;
-
-        public static readonly Color ImmuneDelayColor;
-
-        public static readonly Color BackgroundColor;
-
-        public static readonly Color LabelColor;
-
-        public const float DelaySeconds = 0.6f;
-
-        public const float DelayDrainPerSecond = 0.75f;
-
-        public static readonly Vector2 BarSize;
-
-        public const float TopClearance = 25f;
-
-        public const float TrackPadding = 2f;
-
-        public const float LabelHeight = 26f;
-
-        public const float LabelFontSize = 20f;
     }
 }

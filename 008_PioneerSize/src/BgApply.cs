@@ -19,20 +19,44 @@ namespace PioneerSize
         public const string PluginName = "PioneerSize";
         public const string PluginVersion = "1.0.2";
 
+        internal static BepInEx.Configuration.ConfigEntry<float> Scale;
+        private static HarmonyLib.Harmony _harmony;
+
         public override void Load()
         {
+            Scale = Config.Bind("General", "Scale", 0.5f, "Size of the local pioneer (1 = normal).");
+            Midenor.Modding.ModAPI.OnPlayerStartedClient += PioneerSizeApply.OnPlayerStartedClient;
+            Midenor.Modding.ModAPI.OnPlayerStoppedClient += PioneerSizeApply.OnPlayerStoppedClient;
+            _harmony = new HarmonyLib.Harmony(PluginGuid);
+            _harmony.Patch(typeof(MidenorCharacterController).GetMethod(nameof(MidenorCharacterController.ResetController)),
+                postfix: new HarmonyLib.HarmonyMethod(typeof(PioneerSizeApply), nameof(PioneerSizeApply.AfterReset)));
+            AddComponent<PioneerSizePump>();
             Log.LogInfo(PluginName + " " + PluginVersion + " loaded");
         }
 
         public override bool Unload()
         {
+            Midenor.Modding.ModAPI.OnPlayerStartedClient -= PioneerSizeApply.OnPlayerStartedClient;
+            Midenor.Modding.ModAPI.OnPlayerStoppedClient -= PioneerSizeApply.OnPlayerStoppedClient;
+            _harmony?.UnpatchAll(PluginGuid);
+            PioneerSizeApply.RestoreAll();
             // Returning true tells BepInEx that the plugin unloaded successfully.
             return true;
         }
     }
 
+    public class PioneerSizePump : MonoBehaviour
+    {
+        private void Update() => PioneerSizeApply.Pump();
+    }
+
     internal static class PioneerSizeApply
     {
+        private static MidenorPlayer _player;
+        private static MidenorCharacterController _controller;
+        private static Body _body;
+        private static Avatar _avatar;
+
         private sealed class Body
         {
             public float Walk, Air, AirAccel, Crouch, Sprint, Jump, Dash;
@@ -58,27 +82,83 @@ namespace PioneerSize
             public float AppliedScale;
         }
 
-        public static void OnPlayerStartedClient(MidenorPlayer player) { }
-        public static void OnPlayerStoppedClient(MidenorPlayer player) { }
+        public static void OnPlayerStartedClient(MidenorPlayer player) { AfterPlayer(player); }
+        public static void OnPlayerStoppedClient(MidenorPlayer player) { if (player == _player) RestoreAll(); }
 
         public static void AfterPlayer(MidenorPlayer __instance)
         {
+            if (__instance == null || !__instance.IsOwner) return;
+            if (_player != __instance) RestoreAll();
+            _player = __instance;
+            var controller = __instance.GetComponent<MidenorCharacterController>();
+            if (controller != null) AfterController(controller);
+            ApplyAvatar(PioneerSizePlugin.Scale.Value);
         }
 
         public static void AfterController(MidenorCharacterController __instance)
         {
+            if (_player == null || __instance.gameObject != _player.gameObject) return;
+            if (_controller != __instance) { _controller = __instance; _body = null; }
+            ApplyBody(PioneerSizePlugin.Scale.Value);
         }
 
         public static void AfterReset(MidenorCharacterController __instance)
         {
+            // A reset puts the game's own values back, so they are captured again and rescaled.
+            if (__instance != _controller) return;
+            _body = null;
+            ApplyBody(PioneerSizePlugin.Scale.Value);
         }
 
         public static void Pump()
         {
+            if (_player == null) { _player = null; _controller = null; _body = null; _avatar = null; return; }
+            float scale = PioneerSizePlugin.Scale.Value;
+            if (_controller != null && (_body == null || _body.AppliedScale != scale)) ApplyBody(scale);
+            if (_avatar == null || _avatar.AppliedScale != scale) ApplyAvatar(scale);
         }
 
         public static void RestoreAll()
         {
+            if (_controller != null && _body != null)
+            {
+                _controller.walkSpeed = _body.Walk;
+                _controller.sprintSpeed = _body.Sprint;
+                _controller.jumpSpeed = _body.Jump;
+                _controller.capsuleHeight = _body.Height;
+                _controller.capsuleRadius = _body.Radius;
+            }
+            if (_player != null && _avatar != null && _avatar.HasMesh)
+                _player.transform.localScale = _avatar.Mesh;
+            _player = null;
+            _controller = null;
+            _body = null;
+            _avatar = null;
+        }
+
+        private static void ApplyBody(float scale)
+        {
+            var c = _controller;
+            if (c == null) return;
+            if (_body == null)
+                _body = new Body { Walk = c.walkSpeed, Sprint = c.sprintSpeed, Jump = c.jumpSpeed, Height = c.capsuleHeight, Radius = c.capsuleRadius };
+            else if (_body.AppliedScale == scale) return;
+            c.walkSpeed = _body.Walk * scale;
+            c.sprintSpeed = _body.Sprint * scale;
+            c.jumpSpeed = _body.Jump * scale;
+            c.capsuleHeight = _body.Height * scale;
+            c.capsuleRadius = _body.Radius * scale;
+            _body.AppliedScale = scale;
+            _body.AppliedHeight = c.capsuleHeight;
+            _body.AppliedSpeed = c.walkSpeed;
+        }
+
+        private static void ApplyAvatar(float scale)
+        {
+            if (_player == null) return;
+            if (_avatar == null) _avatar = new Avatar { Mesh = _player.transform.localScale, HasMesh = true };
+            _player.transform.localScale = _avatar.Mesh * scale;
+            _avatar.AppliedScale = scale;
         }
     }
 }

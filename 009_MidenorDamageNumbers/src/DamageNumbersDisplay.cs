@@ -70,6 +70,77 @@ public partial class DamageNumbersDisplay : MonoBehaviour
         }
     }
 
+    private static readonly Number[] _pool = new Number[48];
+    private static GUIStyle? _style;
+    private static readonly System.Random _random = new();
+
+    private static (Color color, float size) TierOf(int amount)
+    {
+        DamageTier.Apply(amount, Screen.height / 1080f, out Color color, out float sizeScale);
+        return (color, sizeScale);
+    }
+
+    private static void Spawn(Vector3 worldPos, int amount, (Color color, float size) tier, bool released)
+    {
+        int slot = 0;
+        for (int i = 0; i < _pool.Length; i++)
+        {
+            if (!_pool[i].Used) { slot = i; break; }
+            if (_pool[i].Age > _pool[slot].Age) slot = i;
+        }
+        string text = amount.ToString();
+        _pool[slot] = new Number
+        {
+            Used = true,
+            Origin = worldPos,
+            Drift = new Vector3(0f, released ? 1.6f : 1.1f, 0f),
+            Age = 0f,
+            Life = released ? 1.4f : 1f,
+            Punch = tier.size * (released ? 1.5f : 1f),
+            Tilt = (float)(_random.NextDouble() * 60.0 - 30.0),
+            Amount = amount,
+            Lines = 1,
+            Longest = text.Length,
+            Color = tier.color,
+            Text = text,
+        };
+    }
+
+    private void Update()
+    {
+        for (int i = 0; i < _pool.Length; i++)
+        {
+            if (!_pool[i].Used) continue;
+            _pool[i].Age += Time.deltaTime;
+            if (_pool[i].Age >= _pool[i].Life) _pool[i].Used = false;
+        }
+    }
+
+    private void OnGUI()
+    {
+        Camera cam = Camera.main;
+        if (cam == null) return;
+        _style ??= new GUIStyle { alignment = TextAnchor.MiddleCenter };
+        for (int i = 0; i < _pool.Length; i++)
+        {
+            ref Number n = ref _pool[i];
+            if (!n.Used) continue;
+            Vector3 screen = cam.WorldToScreenPoint(n.Origin + n.Drift * n.Age);
+            if (screen.z <= 0f) continue;
+            float t = n.Age / n.Life;
+            // The number pops at full punch and settles to its size over the first fifth of its life.
+            float pop = Mathf.Lerp(n.Punch * 1.4f, n.Punch, Mathf.Clamp01(t * 5f));
+            int fontSize = Mathf.Max(1, Mathf.RoundToInt(24f * pop));
+            float w = n.Longest * fontSize * 0.6f + 8f;
+            float h = n.Lines * fontSize * 1.2f;
+            float x = screen.x + n.Tilt * t - w * 0.5f;
+            float y = Screen.height - screen.y - h * 0.5f;
+            _style.fontSize = fontSize;
+            _style.normal.textColor = new Color(n.Color.r, n.Color.g, n.Color.b, n.Color.a * (1f - t));
+            GUI.Label(new Rect(x, y, w, h), n.Text, _style);
+        }
+    }
+
     private struct Number
     {
         public bool Used;

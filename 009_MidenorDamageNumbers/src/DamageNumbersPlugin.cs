@@ -4,6 +4,7 @@
  */
 using BepInEx;
 using BepInEx.Unity.IL2CPP;
+using HarmonyLib;
 
 namespace Midenor.DamageNumbers;
 
@@ -17,8 +18,12 @@ public class DamageNumbersPlugin : BasePlugin
     public const string PluginName = "Midenor Damage Numbers";
     public const string PluginVersion = "1.0.0";
 
+    private Harmony? _harmony;
+
     public override void Load()
     {
+        _harmony = new Harmony(PluginGuid);
+        _harmony.CreateClassProcessor(typeof(DamageNumbersPatches)).Patch();
         Log.LogInfo($"{PluginGuid} {PluginVersion} loaded");
     }
 
@@ -27,6 +32,7 @@ public class DamageNumbersPlugin : BasePlugin
     /// </summary>
     public override bool Unload()
     {
+        _harmony?.UnpatchSelf();
         DamageNumbersDisplay.DestroyHost();
         Log.LogInfo($"{PluginGuid} unloaded");
         return true;

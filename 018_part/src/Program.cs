@@ -12,8 +12,9 @@ class Program
     static void Main(string[] args)
     {
         var e = new DumpContext();
-        e.interop = @"D:\SteamLibrary\steamapps\common\Midenor83\BepInEx\interop";
-        string core = @"D:\SteamLibrary\steamapps\common\Midenor83\BepInEx\core";
+        // The game's BepInEx folder is given on the command line.
+        e.interop = Path.Combine(args[0], "interop");
+        string core = Path.Combine(args[0], "core");
         string netDir = RuntimeEnvironment.GetRuntimeDirectory();
         var refs = new List<string>();
         refs.AddRange(Directory.GetFiles(e.interop, "*.dll"));
@@ -39,6 +40,7 @@ class Program
                 foreach (var m in t.GetMethods(BindingFlags.Public|BindingFlags.Instance|BindingFlags.DeclaredOnly))
                     if (!m.IsSpecialName) Console.WriteLine("  M " + m.ReturnType.Name + " " + m.Name);
             }
+            DumpType("UnityEngine.UI.dll", "Image", ref e);
         } finally { e.mlc?.Dispose(); }
     }
 
