@@ -7,7 +7,7 @@ var root = args.Length > 0 ? args[0] : Path.Combine(Path.GetTempPath(), "midenor
 var host = new GameHost(root).Load();
 foreach (var scenario in Scenarios.All)
 {
-	Console.WriteLine($"== {scenario.Method.DeclaringType.Name}");
+	Console.WriteLine($"== {scenario.Method.Name}");
 	scenario(host);
 }
 host.Unload();

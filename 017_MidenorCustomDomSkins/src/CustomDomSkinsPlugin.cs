@@ -16,6 +16,8 @@ namespace Midenor.CustomDomSkins
 
         public override void Load()
         {
+            Plugin.Log = Log;
+            new global::HarmonyLib.Harmony(PluginGuid).CreateClassProcessor(typeof(DomSkinPatches)).Patch();
         }
 
         public override bool Unload()
