@@ -15,11 +15,6 @@ namespace Il2CppInterop.Runtime
 		public static T ConvertDelegate<T>(Delegate @delegate) where T : Delegate
 			=> (T)Delegate.CreateDelegate(typeof(T), @delegate.Target, @delegate.Method);
 	}
-
-	public static class Il2CppType
-	{
-		public static System.Type Of<T>() => typeof(T);
-	}
 }
 
 namespace Il2CppInterop.Runtime.Injection
@@ -28,7 +23,6 @@ namespace Il2CppInterop.Runtime.Injection
 	{
 		public static readonly System.Collections.Generic.HashSet<System.Type> Registered = new System.Collections.Generic.HashSet<System.Type>();
 		public static void RegisterTypeInIl2Cpp<T>() where T : class => Registered.Add(typeof(T));
-		public static bool IsTypeRegisteredInIl2Cpp<T>() where T : class => Registered.Contains(typeof(T));
 	}
 }
 

@@ -52,8 +52,6 @@ namespace UnityEngine
 			if (typeof(GameObject).IsAssignableFrom(typeof(T))) return all.OfType<T>().ToArray();
 			return all.SelectMany(g => g.components).OfType<T>().Where(c => c != null).ToArray();
 		}
-		public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
-		public static T Instantiate<T>(T original) where T : Object => (T)original.MemberwiseClone();
 	}
 
 	public partial class GameObject : Object
@@ -150,8 +148,6 @@ namespace UnityEngine
 	}
 	public class YieldInstruction { }
 	public class WaitForSeconds : YieldInstruction { public WaitForSeconds(float seconds) { Seconds = seconds; } public float Seconds { get; } }
-	public class WaitForSecondsRealtime : WaitForSeconds { public WaitForSecondsRealtime(float seconds) : base(seconds) { } }
-	public class WaitForEndOfFrame : YieldInstruction { }
 
 	public partial class MonoBehaviour : Behaviour
 	{
