@@ -8,6 +8,7 @@ namespace Midenor.Host
 		public static readonly Action<GameHost>[] All =
 		{
 			BossDamage,
+			DomSkins,
 			Minimap,
 		};
 	}
