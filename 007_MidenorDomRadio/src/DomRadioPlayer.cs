@@ -13,6 +13,7 @@ using BepInEx;
 using BepInEx.Unity.IL2CPP.Utils.Collections;
 using FMOD.Studio;
 using FMODUnity;
+using Il2CppInterop.Runtime.Injection;
 using UnityEngine;
 
 namespace Midenor.DomRadio;
@@ -22,11 +23,47 @@ namespace Midenor.DomRadio;
 /// 3D event; turning it on or off holds or releases the game's own music and
 /// announces the change.
 /// </summary>
-public class DomRadioPlayer : MonoBehaviour
+public partial class DomRadioPlayer : MonoBehaviour
 {
     public static DomRadioPlayer Instance { get; private set; }
 
     public DomRadioPlayer(IntPtr ptr) : base(ptr) { }
+    public DomRadioPlayer() { }
+
+    /// <summary>
+    /// Creates the hidden player object once; its Update reads Q and toggles the radio.
+    /// </summary>
+    public static void EnsureController()
+    {
+        if (Instance != null)
+            return;
+        ClassInjector.RegisterTypeInIl2Cpp<DomRadioPlayer>();
+        var go = new GameObject("DomRadioPlayer");
+        DontDestroyOnLoad(go);
+        go.AddComponent<DomRadioPlayer>();
+    }
+
+    /// <summary>
+    /// Stops playback without a notice and destroys the player object.
+    /// </summary>
+    public static void TearDown()
+    {
+        if (Instance == null)
+            return;
+        Instance.TurnOff(false);
+        Destroy(Instance.gameObject);
+        Instance = null;
+    }
+
+    void Update()
+    {
+        if (!Input.GetKeyDown(KeyCode.Q))
+            return;
+        if (active || playback.isValid())
+            TurnOff(true);
+        else
+            TurnOn();
+    }
 
     /// <summary>
     /// Stores the singleton that Unload uses and hides the object from the hierarchy.

@@ -9,7 +9,7 @@ using BepInEx.Unity.IL2CPP;
 namespace Midenor.DomRadio;
 
 [BepInPlugin(PluginGuid, PluginName, PluginVersion)]
-public class DomRadioPlugin : BasePlugin
+public partial class DomRadioPlugin : BasePlugin
 {
     public const string PluginGuid = "com.midenor.domradio";
     public const string PluginName = "Midenor Dom Radio";
@@ -23,13 +23,13 @@ public class DomRadioPlugin : BasePlugin
     public override void Load()
     {
         Logger = Log;
-        AddComponent<DomRadioPlayer>();
+        DomRadioPlayer.EnsureController();
         Log.LogInfo($"{PluginName} {PluginVersion} loaded");
     }
 
     public override bool Unload()
     {
-        DomRadioPlayer.Instance?.TurnOff(false);
+        DomRadioPlayer.TearDown();
         return true;
     }
 }

@@ -13,7 +13,7 @@ using UnityEngine.SceneManagement;
 
 namespace Midenor.DomRadio;
 
-internal static class GameMusic
+internal static partial class GameMusic
 {
     /// <summary>
     /// Per-group record kept in a GCHandle: the emitter's bus and whether the group was already

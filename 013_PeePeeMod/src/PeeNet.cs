@@ -3,6 +3,6 @@
  */
 namespace PeePeeMod;
 
-internal static class PeeNet
+internal static partial class PeeNet
 {
 }

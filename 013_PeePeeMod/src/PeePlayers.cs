@@ -3,6 +3,6 @@
  */
 namespace PeePeeMod;
 
-internal static class PeePlayers
+internal static partial class PeePlayers
 {
 }

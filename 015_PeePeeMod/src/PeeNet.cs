@@ -19,7 +19,7 @@ namespace PeePeeMod;
 // The wire. Our packets ride the broadcast packet id under a key of our own.
 // BeforeServerBroadcast and BeforeClientBroadcast take them out and return
 // false for them, so the game's own broadcast handlers never see them.
-internal static class PeeNet
+internal static partial class PeeNet
 {
   const string Magic = "PeeMod1";
   /// <summary>

@@ -7,7 +7,7 @@ using System.Collections.Generic;
 namespace PeePeeMod;
 
 // Players we know by object id, so packets find theirs without a search.
-internal static class PeePlayers
+internal static partial class PeePlayers
 {
   static readonly Dictionary<int, MidenorPlayer> byId = new();
 

@@ -13,7 +13,7 @@ using UnityEngine;
 
 namespace Midenor.CustomWeaponSkins;
 
-internal static class WeaponSkinReplacer
+internal static partial class WeaponSkinReplacer
 {
     /// <summary>
     /// Keyed by texture or material name, and several keys may point at one skin; only this map is
@@ -25,6 +25,15 @@ internal static class WeaponSkinReplacer
 
     public static void ApplyPlayer(MidenorPlayer player)
     {
+        // If any one of these states holds, the method calls Restore and returns, so no skin is
+        // set.
+        if (player.isDead || player.isBoss || player.personality == PlayerPersonality.Sayan ||
+            player.IsGhostMode || player.IsTeleporting() || player.hitStun > 0 || player.hitInvincibleTime > 0)
+        {
+            Restore();
+            return;
+        }
+
         // The previous run's skins are cleared first, so an early return below still leaves no
         // stale swaps.
         Restore();

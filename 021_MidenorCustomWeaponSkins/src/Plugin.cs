@@ -11,7 +11,7 @@ using UnityEngine;
 namespace Midenor.CustomWeaponSkins;
 
 [BepInPlugin(PluginGuid, PluginName, PluginVersion)]
-public class CustomWeaponSkinsPlugin : BasePlugin
+public partial class CustomWeaponSkinsPlugin : BasePlugin
 {
     public const string PluginGuid = "com.midenor.customweaponskins"; public const string PluginName = "Midenor Custom Weapon Skins"; public const string PluginVersion = "1.1.0"; internal static ManualLogSource LogSource; internal static ConfigEntry<bool> Enabled;
     private static Harmony _harmony; private static Il2CppSystem.Action<MidenorPlayer> _onPlayerStarted;
@@ -42,7 +42,7 @@ public class CustomWeaponSkinsPlugin : BasePlugin
         return true;
     }
 }
-internal static class WeaponSkinPatches
+internal static partial class WeaponSkinPatches
 {
     public static void BeforeSetTexture(string name, ref Texture value) { if (name == "_MainTex") WeaponSkinReplacer.Redirect(ref value); }
     /// <summary>

@@ -126,6 +126,7 @@ namespace UnityEngine
 		public static Color yellow => new Color(1, 0.92f, 0.016f);
 		public static Color clear => new Color(0, 0, 0, 0);
 		public static Color gray => new Color(0.5f, 0.5f, 0.5f);
+		public float grayscale => 0.299f * r + 0.587f * g + 0.114f * b;
 		public static Color Lerp(Color a, Color b, float t) { t = Mathf.Clamp01(t); return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t); }
 		public static Color operator *(Color c, float d) => new Color(c.r * d, c.g * d, c.b * d, c.a * d);
 		public static bool operator ==(Color x, Color y) => x.r == y.r && x.g == y.g && x.b == y.b && x.a == y.a;
