@@ -8,8 +8,10 @@ namespace Midenor.Host
 		public static readonly Action<GameHost>[] All =
 		{
 			BossDamage,
+			DomRadio,
 			DomSkins,
 			Minimap,
+			WeaponSkins,
 		};
 	}
 }

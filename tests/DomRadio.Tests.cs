@@ -1,0 +1,67 @@
+using System.IO;
+using BepInEx;
+using FMODUnity;
+using Midenor.DomRadio;
+using UnityEngine;
+using Xunit;
+
+namespace Midenor.Tests
+{
+	public class DomRadioTests : HostTest
+	{
+		StudioEventEmitter music;
+
+		void TapQ()
+		{
+			Input.KeysDown.Add(KeyCode.Q);
+			Host.Frames(1);
+			Input.KeysDown.Clear();
+			Host.Frames(1);
+		}
+
+		void World()
+		{
+			Host.Load(typeof(DomRadioPlugin));
+			AudioManager.instance = new AudioManager();
+			music = new GameObject("Music").AddComponent<StudioEventEmitter>();
+			music.Event = "event:/Music/2020";
+			music.EventInstances.Add(AudioManager.instance.PlaySound("2020", music.Event, null, null));
+			MyPlayer.Instance = new GameObject("Me").AddComponent<MyPlayer>();
+			MyPlayer.Instance.Occludable = new GameObject("Ears").AddComponent<Occludable>();
+			var radio = new GameObject("Radio").AddComponent<TV>();
+			radio.crt = new GameObject("Crt");
+			radio.crt.transform.position = new Vector3(3f, 0f, 4f);
+		}
+
+		[Fact]
+		public void Tapping_q_plays_the_clip_at_the_nearby_radio_holding_the_music_and_tapping_again_stops_it()
+		{
+			World();
+			var folder = Path.Combine(Paths.PluginPath, DomRadioPlugin.PluginName);
+			Directory.CreateDirectory(folder);
+			File.WriteAllBytes(Path.Combine(folder, "radio.wav"), new byte[44]);
+
+			TapQ();
+			var sound = AudioManager.instance.Played[^1];
+			sound.get3DAttributes(out var at);
+			music.EventInstances[0].getPaused(out var held);
+			Assert.Equal(new Vector3(3f, 1f, 4f), at.position);
+			Assert.True(held);
+
+			TapQ();
+			music.EventInstances[0].getPaused(out held);
+			Assert.False(sound.isValid());
+			Assert.False(held);
+		}
+
+		[Fact]
+		public void Without_the_clip_nothing_plays_and_the_music_goes_on()
+		{
+			World();
+			TapQ();
+			music.EventInstances[0].getPaused(out var held);
+			Assert.Single(AudioManager.instance.Played);
+			Assert.False(held);
+		}
+	}
+}
