@@ -20,10 +20,12 @@ namespace PioneerSize
         public const string PluginVersion = "1.0.2";
 
         internal static BepInEx.Configuration.ConfigEntry<float> Scale;
+        internal static BepInEx.Logging.ManualLogSource Logger;
         private static HarmonyLib.Harmony _harmony;
 
         public override void Load()
         {
+            Logger = Log;
             Scale = Config.Bind("General", "Scale", 0.5f, "Size of the local pioneer (1 = normal).");
             Midenor.Modding.ModAPI.OnPlayerStartedClient += PioneerSizeApply.OnPlayerStartedClient;
             Midenor.Modding.ModAPI.OnPlayerStoppedClient += PioneerSizeApply.OnPlayerStoppedClient;
@@ -122,14 +124,10 @@ namespace PioneerSize
         {
             if (_controller != null && _body != null)
             {
-                _controller.walkSpeed = _body.Walk;
-                _controller.sprintSpeed = _body.Sprint;
-                _controller.jumpSpeed = _body.Jump;
-                _controller.capsuleHeight = _body.Height;
-                _controller.capsuleRadius = _body.Radius;
+                SetBody(_controller, _body, 1f);
             }
-            if (_player != null && _avatar != null && _avatar.HasMesh)
-                _player.transform.localScale = _avatar.Mesh;
+            if (_player != null && _avatar != null)
+                SetAvatar(_player, _avatar, 1f);
             _player = null;
             _controller = null;
             _body = null;
@@ -141,23 +139,68 @@ namespace PioneerSize
             var c = _controller;
             if (c == null) return;
             if (_body == null)
-                _body = new Body { Walk = c.walkSpeed, Sprint = c.sprintSpeed, Jump = c.jumpSpeed, Height = c.capsuleHeight, Radius = c.capsuleRadius };
+                _body = new Body
+                {
+                    Walk = c.walkSpeed, Air = c.airSpeed, AirAccel = c.airAcceleration, Crouch = c.crouchSpeed, Sprint = c.sprintSpeed, Jump = c.jumpSpeed, Dash = c.dashSpeed,
+                    Height = c.capsuleHeight, Radius = c.capsuleRadius, Step = c.stepOffset, YOffset = c.capsuleYOffset,
+                    Head = c.headPoint, Chest = c.chestPoint, Center = c.centerPoint
+                };
             else if (_body.AppliedScale == scale) return;
-            c.walkSpeed = _body.Walk * scale;
-            c.sprintSpeed = _body.Sprint * scale;
-            c.jumpSpeed = _body.Jump * scale;
-            c.capsuleHeight = _body.Height * scale;
-            c.capsuleRadius = _body.Radius * scale;
+            SetBody(c, _body, scale);
             _body.AppliedScale = scale;
             _body.AppliedHeight = c.capsuleHeight;
             _body.AppliedSpeed = c.walkSpeed;
+            if (!_body.Logged) PioneerSizePlugin.Logger?.LogInfo($"Pioneer scaled by {scale}: height {c.capsuleHeight}, walk {c.walkSpeed}");
+            _body.Logged = true;
+        }
+
+        private static void SetBody(MidenorCharacterController c, Body b, float scale)
+        {
+            c.walkSpeed = b.Walk * scale;
+            c.airSpeed = b.Air * scale;
+            c.airAcceleration = b.AirAccel * scale;
+            c.crouchSpeed = b.Crouch * scale;
+            c.sprintSpeed = b.Sprint * scale;
+            c.jumpSpeed = b.Jump * scale;
+            c.dashSpeed = b.Dash * scale;
+            c.capsuleHeight = b.Height * scale;
+            c.capsuleRadius = b.Radius * scale;
+            c.stepOffset = b.Step * scale;
+            c.capsuleYOffset = b.YOffset * scale;
+            c.headPoint = b.Head * scale;
+            c.chestPoint = b.Chest * scale;
+            c.centerPoint = b.Center * scale;
+        }
+
+        private static void SetAvatar(MidenorPlayer p, Avatar a, float scale)
+        {
+            if (a.HasMesh) p.model.localScale = a.Mesh * scale;
+            if (a.HasFirst) p.firstPersonCamera.localPosition = a.First * scale;
+            if (a.HasThird) p.thirdPersonCamera.localPosition = a.Third * scale;
+            var owner = p.GetComponent<CapsuleCollider>();
+            if (!a.HasOwner || owner == null) return;
+            owner.height = a.OwnerHeight * scale;
+            owner.radius = a.OwnerRadius * scale;
+            owner.center = a.OwnerCenter * scale;
         }
 
         private static void ApplyAvatar(float scale)
         {
             if (_player == null) return;
-            if (_avatar == null) _avatar = new Avatar { Mesh = _player.transform.localScale, HasMesh = true };
-            _player.transform.localScale = _avatar.Mesh * scale;
+            if (_avatar == null)
+            {
+                var p = _player;
+                var owner = p.GetComponent<CapsuleCollider>();
+                _avatar = new Avatar
+                {
+                    HasMesh = p.model != null, Mesh = p.model != null ? p.model.localScale : Vector3.one,
+                    HasFirst = p.firstPersonCamera != null, First = p.firstPersonCamera != null ? p.firstPersonCamera.localPosition : Vector3.zero,
+                    HasThird = p.thirdPersonCamera != null, Third = p.thirdPersonCamera != null ? p.thirdPersonCamera.localPosition : Vector3.zero,
+                    HasOwner = owner != null
+                };
+                if (owner != null) { _avatar.OwnerHeight = owner.height; _avatar.OwnerRadius = owner.radius; _avatar.OwnerCenter = owner.center; }
+            }
+            SetAvatar(_player, _avatar, scale);
             _avatar.AppliedScale = scale;
         }
     }
