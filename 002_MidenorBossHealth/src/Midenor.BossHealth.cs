@@ -99,6 +99,8 @@ namespace Midenor.BossHealth
             public abstract bool StillGoing(out float ratio);
 
             public abstract bool IsImmune();
+
+            protected static float RatioOf(float health, float maxHealth) => maxHealth > 0f ? Mathf.Clamp01(health / maxHealth) : 0f;
         }
 
         /// <summary>
@@ -113,7 +115,7 @@ namespace Midenor.BossHealth
 
             public override bool StillGoing(out float ratio)
             {
-                ratio = _b != null && _b.MaxHealth > 0f ? Mathf.Clamp01(_b.Health / _b.MaxHealth) : 0f;
+                ratio = _b != null ? RatioOf(_b.Health, _b.MaxHealth) : 0f;
                 return _b != null && _b.Health > 0f;
             }
 
@@ -128,7 +130,7 @@ namespace Midenor.BossHealth
 
             public override bool StillGoing(out float ratio)
             {
-                ratio = _b != null && _b.MaxHealth > 0f ? Mathf.Clamp01(_b.Health / _b.MaxHealth) : 0f;
+                ratio = _b != null ? RatioOf(_b.Health, _b.MaxHealth) : 0f;
                 return _b != null && _b.Health > 0f;
             }
 
@@ -143,7 +145,7 @@ namespace Midenor.BossHealth
 
             public override bool StillGoing(out float ratio)
             {
-                ratio = _b != null && _b.MaxHealth > 0f ? Mathf.Clamp01(_b.Health / _b.MaxHealth) : 0f;
+                ratio = _b != null ? RatioOf(_b.Health, _b.MaxHealth) : 0f;
                 return _b != null && _b.Health > 0f;
             }
 
@@ -158,7 +160,7 @@ namespace Midenor.BossHealth
 
             public override bool StillGoing(out float ratio)
             {
-                ratio = _b != null && _b.MaxHealth > 0f ? Mathf.Clamp01(_b.Health / _b.MaxHealth) : 0f;
+                ratio = _b != null ? RatioOf(_b.Health, _b.MaxHealth) : 0f;
                 return _b != null && !_b.Dead && _b.Health > 0f;
             }
 
