@@ -1,0 +1,71 @@
+using System;
+using System.IO;
+using System.Linq;
+using Midenor.CustomPlayerSkins;
+using Midenor.Modding;
+using UnityEngine;
+using Xunit;
+
+namespace Midenor.Tests
+{
+	public class PlayerSkinsTests : HostTest
+	{
+		private readonly string folder = Path.Combine(Path.GetDirectoryName(typeof(CustomPlayerSkinsPlugin).Assembly.Location), "CustomSkins");
+
+		private static Texture2D Solid(string name, byte red)
+		{
+			var texture = new Texture2D(2, 2) { name = name };
+			texture.SetPixels32(Enumerable.Repeat(new Color32(red, 0, 0, 255), 4).ToArray());
+			return texture;
+		}
+
+		private Material[] StartPlayer(out MidenorPlayer player)
+		{
+			Host.Load(typeof(CustomPlayerSkinsPlugin));
+			player = new GameObject("Pioneer").AddComponent<MidenorPlayer>();
+			player.IsOwner = true;
+			player.ThirdPersonRenderer = player.gameObject.AddComponent<SkinnedMeshRenderer>();
+			player.ThirdPersonRenderer.materials = new[] { "Ranger", "Engi", "Medic" }
+				.Select(o => new Material(new Shader()) { name = $"MAT_Pioneer_{o}_Clothes", mainTexture = Solid($"DIF_Pioneer_Clothes_{o}", 7) }).ToArray();
+			ModAPI.OnPlayerStartedClient?.Invoke(player);
+			return player.ThirdPersonRenderer.sharedMaterials;
+		}
+
+		private void WritePng(string file, byte red)
+		{
+			Directory.CreateDirectory(folder);
+			File.WriteAllBytes(Path.Combine(folder, file), Solid(file, red).EncodeToPNG());
+		}
+
+		[Fact]
+		public void Two_outfit_pngs_reach_the_spawned_player_a_third_keeps_its_look_and_unload_restores_all()
+		{
+			if (Directory.Exists(folder)) Directory.Delete(folder, true);
+			WritePng("ranger.png", 100);
+			WritePng("engineer.png", 200);
+			var materials = StartPlayer(out _);
+			Assert.Equal(new byte[] { 100, 200, 7 }, materials.Select(m => ((Texture2D)m.mainTexture).GetPixels32()[0].r));
+			Assert.True(File.Exists(Path.Combine(folder, "medic.png")));
+
+			Host.Unload();
+			Assert.All(materials, m => Assert.Equal(7, ((Texture2D)m.mainTexture).GetPixels32()[0].r));
+			Assert.Equal("DIF_Pioneer_Clothes_Ranger", materials[0].mainTexture.name);
+			Directory.Delete(folder, true);
+		}
+
+		[Fact]
+		public void An_edited_png_is_loaded_again_on_the_next_model_refresh()
+		{
+			if (Directory.Exists(folder)) Directory.Delete(folder, true);
+			WritePng("ranger.png", 100);
+			var materials = StartPlayer(out var player);
+			WritePng("ranger.png", 150);
+			File.SetLastWriteTimeUtc(Path.Combine(folder, "ranger.png"), DateTime.UtcNow.AddMinutes(1));
+			Host.Frames(61);
+			player.RefreshActiveModels();
+			Assert.Equal(150, ((Texture2D)materials[0].mainTexture).GetPixels32()[0].r);
+			Host.Unload();
+			Directory.Delete(folder, true);
+		}
+	}
+}
