@@ -11,6 +11,7 @@ namespace Midenor.Host
 			DomRadio,
 			DomSkins,
 			Minimap,
+			PlayerSkins,
 			WeaponSkins,
 		};
 	}
