@@ -12,6 +12,7 @@ namespace Midenor.Host
 			DomSkins,
 			Minimap,
 			PlayerSkins,
+			ThirdPerson,
 			WeaponSkins,
 		};
 	}
