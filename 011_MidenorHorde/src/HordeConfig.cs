@@ -51,6 +51,7 @@ internal static partial class HordeConfig
 
     public static void Bind(ConfigFile config)
     {
+        BindEntries(config);
         config.SettingChanged += (s, e) =>
         {
             // Fires for each changed entry, but only an entry outside the Global section whose key
