@@ -10,6 +10,7 @@ namespace Midenor.Host
 			BossDamage,
 			DomRadio,
 			DomSkins,
+			Horde,
 			Minimap,
 			PlayerSkins,
 			ThirdPerson,
