@@ -4,7 +4,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public enum KeyCode { None = 0, Q = 113 }
+	public enum KeyCode { None = 0, P = 112, Q = 113 }
 
 	public static partial class Input
 	{
