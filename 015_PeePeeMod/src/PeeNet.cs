@@ -10,8 +10,11 @@ using System;
 using FishNet;
 using FishNet.Connection;
 using FishNet.Managing;
+using FishNet.Managing.Client;
+using FishNet.Managing.Server;
 using FishNet.Serializing;
 using FishNet.Transporting;
+using HarmonyLib;
 using UnityEngine;
 
 namespace PeePeeMod;
@@ -19,6 +22,7 @@ namespace PeePeeMod;
 // The wire. Our packets ride the broadcast packet id under a key of our own.
 // BeforeServerBroadcast and BeforeClientBroadcast take them out and return
 // false for them, so the game's own broadcast handlers never see them.
+[HarmonyPatch]
 internal static partial class PeeNet
 {
   const string Magic = "PeeMod1";
@@ -62,6 +66,7 @@ internal static partial class PeeNet
     }
   }
 
+  [HarmonyPrefix, HarmonyPatch(typeof(ServerManager), "ParseBroadcast")]
   public static bool BeforeServerBroadcast(PooledReader reader, NetworkConnection conn, Channel channel)
   {
     if (!Take(reader, out int id, out ushort seq, out bool active, out Vector3 aim)) return true;
@@ -87,6 +92,7 @@ internal static partial class PeeNet
     return false;
   }
 
+  [HarmonyPrefix, HarmonyPatch(typeof(ClientManager), "ParseBroadcast")]
   public static bool BeforeClientBroadcast(PooledReader reader, Channel channel)
   {
     if (!Take(reader, out int id, out ushort seq, out bool active, out Vector3 aim)) return true;
