@@ -12,6 +12,7 @@ namespace Midenor.Host
 			DomSkins,
 			Horde,
 			Minimap,
+			PeePee,
 			PlayerSkins,
 			ThirdPerson,
 			WeaponSkins,
