@@ -2,6 +2,7 @@ using System.IO;
 using BepInEx;
 using FMODUnity;
 using Midenor.DomRadio;
+using Midenor.Host;
 using UnityEngine;
 using Xunit;
 
@@ -13,24 +14,14 @@ namespace Midenor.Tests
 
 		void TapQ()
 		{
-			Input.KeysDown.Add(KeyCode.Q);
-			Host.Frames(1);
-			Input.KeysDown.Clear();
+			Scenarios.TapQ(Host);
 			Host.Frames(1);
 		}
 
 		void World()
 		{
 			Host.Load(typeof(DomRadioPlugin));
-			AudioManager.instance = new AudioManager();
-			music = new GameObject("Music").AddComponent<StudioEventEmitter>();
-			music.Event = "event:/Music/2020";
-			music.EventInstances.Add(AudioManager.instance.PlaySound("2020", music.Event, null, null));
-			MyPlayer.Instance = new GameObject("Me").AddComponent<MyPlayer>();
-			MyPlayer.Instance.Occludable = new GameObject("Ears").AddComponent<Occludable>();
-			var radio = new GameObject("Radio").AddComponent<TV>();
-			radio.crt = new GameObject("Crt");
-			radio.crt.transform.position = new Vector3(3f, 0f, 4f);
+			music = Scenarios.DomRadioWorld();
 		}
 
 		[Fact]

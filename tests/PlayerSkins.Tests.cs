@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using Midenor.CustomPlayerSkins;
+using Midenor.Host;
 using Midenor.Modding;
 using UnityEngine;
 using Xunit;
@@ -12,13 +13,6 @@ namespace Midenor.Tests
 	{
 		private readonly string folder = Path.Combine(Path.GetDirectoryName(typeof(CustomPlayerSkinsPlugin).Assembly.Location), "CustomSkins");
 
-		private static Texture2D Solid(string name, byte red)
-		{
-			var texture = new Texture2D(2, 2) { name = name };
-			texture.SetPixels32(Enumerable.Repeat(new Color32(red, 0, 0, 255), 4).ToArray());
-			return texture;
-		}
-
 		private Material[] StartPlayer(out MidenorPlayer player)
 		{
 			Host.Load(typeof(CustomPlayerSkinsPlugin));
@@ -26,7 +20,7 @@ namespace Midenor.Tests
 			player.IsOwner = true;
 			player.ThirdPersonRenderer = player.gameObject.AddComponent<SkinnedMeshRenderer>();
 			player.ThirdPersonRenderer.materials = new[] { "Ranger", "Engi", "Medic" }
-				.Select(o => new Material(new Shader()) { name = $"MAT_Pioneer_{o}_Clothes", mainTexture = Solid($"DIF_Pioneer_Clothes_{o}", 7) }).ToArray();
+				.Select(o => Scenarios.Clothes($"MAT_Pioneer_{o}_Clothes", Scenarios.Solid($"DIF_Pioneer_Clothes_{o}", 7, 0, 0))).ToArray();
 			ModAPI.OnPlayerStartedClient?.Invoke(player);
 			return player.ThirdPersonRenderer.sharedMaterials;
 		}
@@ -34,7 +28,7 @@ namespace Midenor.Tests
 		private void WritePng(string file, byte red)
 		{
 			Directory.CreateDirectory(folder);
-			File.WriteAllBytes(Path.Combine(folder, file), Solid(file, red).EncodeToPNG());
+			File.WriteAllBytes(Path.Combine(folder, file), Scenarios.Solid(file, red, 0, 0).EncodeToPNG());
 		}
 
 		[Fact]

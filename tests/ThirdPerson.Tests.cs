@@ -1,6 +1,6 @@
 using System.Linq;
+using Midenor.Host;
 using Midenor.MatchFlow.Types;
-using Midenor.Modding;
 using Midenor.ThirdPerson;
 using Midenor.Types.CharacterSetup;
 using UnityEngine;
@@ -18,25 +18,12 @@ namespace Midenor.Tests
 		void StartLocalPlayer()
 		{
 			Host.Load(typeof(ThirdPersonPlugin));
-			player = new GameObject("P").AddComponent<MidenorPlayer>();
-			player.IsOwner = true;
-			controller = player.gameObject.AddComponent<MidenorCharacterController>();
-			controller.TargetBody = player.transform;
-			player.gameObject.AddComponent<CharacterRig>().thirdPersonCameraTarget = player.transform;
-			camera = new GameObject("Cam").AddComponent<Camera>();
-			camera.transform.localPosition = new Vector3(0f, 1.6f, 0f);
-			ModAPI.OnPlayerStartedClient?.Invoke(player);
-			player.CurrentMouseLookDelta = 10f;
+			(player, controller, camera) = Scenarios.ThirdPersonPlayer();
 		}
 
 		Vector3 Frame()
 		{
-			Host.Frames(1);
-			var rotation = controller.TargetBody.rotation;
-			controller.UpdateRotation(ref rotation, Time.deltaTime);
-			controller.TargetBody.rotation = rotation;
-			RenderPipelineManager.Drawn.Clear();
-			RenderPipelineManager.RenderFrame();
+			Scenarios.ThirdPersonFrame(Host, controller);
 			return RenderPipelineManager.Drawn.Single(d => d.Camera == camera).Position;
 		}
 

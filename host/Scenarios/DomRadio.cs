@@ -14,15 +14,7 @@ namespace Midenor.Host
 			var folder = Path.Combine(Paths.PluginPath, "Midenor Dom Radio");
 			Directory.CreateDirectory(folder);
 			File.WriteAllBytes(Path.Combine(folder, "radio.wav"), new byte[44]);
-			AudioManager.instance = new AudioManager();
-			var music = new GameObject("Music").AddComponent<StudioEventEmitter>();
-			music.Event = "event:/Music/2020";
-			music.EventInstances.Add(AudioManager.instance.PlaySound("2020", music.Event, null, null));
-			MyPlayer.Instance = new GameObject("Me").AddComponent<MyPlayer>();
-			MyPlayer.Instance.Occludable = new GameObject("Ears").AddComponent<Occludable>();
-			var radio = new GameObject("Radio").AddComponent<TV>();
-			radio.crt = new GameObject("Crt");
-			radio.crt.transform.position = new Vector3(3f, 0f, 4f);
+			var music = DomRadioWorld();
 
 			TapQ(host);
 			host.Frames(2);
@@ -35,7 +27,22 @@ namespace Midenor.Host
 			Console.WriteLine($"[DomRadio] {MenuServices.notifications.Shown[^1]}; sound valid={sound.isValid()}; music held={held}");
 		}
 
-		static void TapQ(GameHost host)
+		/// <summary>The game's music playing, the local player's ears, and a radio at (3, 0, 4); returns the music.</summary>
+		public static StudioEventEmitter DomRadioWorld()
+		{
+			AudioManager.instance = new AudioManager();
+			var music = new GameObject("Music").AddComponent<StudioEventEmitter>();
+			music.Event = "event:/Music/2020";
+			music.EventInstances.Add(AudioManager.instance.PlaySound("2020", music.Event, null, null));
+			MyPlayer.Instance = new GameObject("Me").AddComponent<MyPlayer>();
+			MyPlayer.Instance.Occludable = new GameObject("Ears").AddComponent<Occludable>();
+			var radio = new GameObject("Radio").AddComponent<TV>();
+			radio.crt = new GameObject("Crt");
+			radio.crt.transform.position = new Vector3(3f, 0f, 4f);
+			return music;
+		}
+
+		public static void TapQ(GameHost host)
 		{
 			Input.KeysDown.Add(KeyCode.Q);
 			host.Frames(1);

@@ -43,14 +43,14 @@ namespace Midenor.Host
 			Directory.Delete(folder, true);
 		}
 
-		private static Texture2D Solid(string name, byte r, byte g, byte b)
+		public static Texture2D Solid(string name, byte r, byte g, byte b)
 		{
 			var texture = new Texture2D(4, 4) { name = name };
 			texture.SetPixels32(Enumerable.Repeat(new Color32(r, g, b, 255), 16).ToArray());
 			return texture;
 		}
 
-		private static Material Clothes(string name, Texture texture) => new Material(new Shader()) { name = name, mainTexture = texture };
+		public static Material Clothes(string name, Texture texture) => new Material(new Shader()) { name = name, mainTexture = texture };
 
 		private static string Describe(Material[] materials, Texture[] originals) => string.Join(", ", materials.Select((m, i) =>
 		{

@@ -16,18 +16,7 @@ namespace Midenor.Host
 		public static void ThirdPerson(GameHost host)
 		{
 			ModAPI.OnClientStarted?.Invoke();
-			var player = new GameObject("ThirdPersonPioneer").AddComponent<MidenorPlayer>();
-			player.IsOwner = true;
-			var controller = player.gameObject.AddComponent<MidenorCharacterController>();
-			controller.TargetBody = player.transform;
-			var rig = player.gameObject.AddComponent<CharacterRig>();
-			rig.thirdPersonCameraTarget = new GameObject("ThirdPersonTarget").transform;
-			rig.thirdPersonCameraTarget.SetParent(player.transform, false);
-			var camera = new GameObject("PlayerCamera").AddComponent<Camera>();
-			camera.transform.localPosition = new Vector3(0f, 1.6f, 0f);
-			ModAPI.OnPlayerStartedClient?.Invoke(player);
-
-			player.CurrentMouseLookDelta = 10f;
+			var (player, controller, camera) = ThirdPersonPlayer();
 			for (int frame = 1; frame <= 2; frame++)
 			{
 				ThirdPersonFrame(host, controller);
@@ -44,8 +33,25 @@ namespace Midenor.Host
 			Console.WriteLine($"[ThirdPerson] after unload: camera drawn at {DrawnAt(camera)}");
 		}
 
+		/// <summary>The local player starts with its motor, rig and camera (eyes at 1.6 m), the mouse turning it 10 degrees a frame.</summary>
+		public static (MidenorPlayer, MidenorCharacterController, Camera) ThirdPersonPlayer()
+		{
+			var player = new GameObject("ThirdPersonPioneer").AddComponent<MidenorPlayer>();
+			player.IsOwner = true;
+			var controller = player.gameObject.AddComponent<MidenorCharacterController>();
+			controller.TargetBody = player.transform;
+			var rig = player.gameObject.AddComponent<CharacterRig>();
+			rig.thirdPersonCameraTarget = new GameObject("ThirdPersonTarget").transform;
+			rig.thirdPersonCameraTarget.SetParent(player.transform, false);
+			var camera = new GameObject("PlayerCamera").AddComponent<Camera>();
+			camera.transform.localPosition = new Vector3(0f, 1.6f, 0f);
+			ModAPI.OnPlayerStartedClient?.Invoke(player);
+			player.CurrentMouseLookDelta = 10f;
+			return (player, controller, camera);
+		}
+
 		/// <summary>One game frame: the frame loop, the motor's rotation step on the body, then rendering.</summary>
-		static void ThirdPersonFrame(GameHost host, MidenorCharacterController controller)
+		public static void ThirdPersonFrame(GameHost host, MidenorCharacterController controller)
 		{
 			host.Frames(1);
 			var rotation = controller.TargetBody.rotation;
