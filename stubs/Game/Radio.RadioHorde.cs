@@ -66,7 +66,6 @@ public partial class Occludable : MonoBehaviour
 		public float Obstruction;
 	}
 	public event EventHandler<OcclusionEventArgs> OnUpdate;
-	public void Raise(float distance, float obstruction) => OnUpdate?.Invoke(this, new OcclusionEventArgs { Distance = distance, Obstruction = obstruction });
 }
 
 public partial class MyPlayer : MonoBehaviour

@@ -33,13 +33,10 @@ namespace UnityEngine
 		public TextureFormat format { get; private set; }
 		internal bool mipmaps;
 		public bool isReadable { get; internal set; } = true;
-		public bool Reinitialize(int width, int height) { Resize(width, height); return true; }
 		public Color32[] GetPixels32() => (Color32[])pixels.Clone();
 		public void SetPixels32(Color32[] colors) { Array.Copy(colors, pixels, Math.Min(colors.Length, pixels.Length)); }
-		public Color[] GetPixels() { var r = new Color[pixels.Length]; for (int i = 0; i < r.Length; i++) r[i] = pixels[i]; return r; }
 		public void SetPixels(Color[] colors) { for (int i = 0; i < Math.Min(colors.Length, pixels.Length); i++) pixels[i] = colors[i]; }
 		public Color GetPixel(int x, int y) => pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)];
-		public void SetPixel(int x, int y, Color color) { if (x >= 0 && y >= 0 && x < width && y < height) pixels[y * width + x] = color; }
 		public void Apply() { }
 		public void Apply(bool updateMipmaps) { }
 		public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { if (makeNoLongerReadable) isReadable = false; }
@@ -182,7 +179,6 @@ namespace UnityEngine
 		internal readonly Dictionary<int, Texture> textures = new Dictionary<int, Texture>();
 		internal readonly Dictionary<int, Color> colors = new Dictionary<int, Color>();
 		internal readonly Dictionary<int, float> floats = new Dictionary<int, float>();
-		public bool isEmpty => textures.Count == 0 && colors.Count == 0 && floats.Count == 0;
 		public void Clear() { textures.Clear(); colors.Clear(); floats.Clear(); }
 		public void SetTexture(string name, Texture value) => textures[Shader.PropertyToID(name)] = value;
 		public void SetTexture(int nameID, Texture value) => textures[nameID] = value;
@@ -209,7 +205,6 @@ namespace UnityEngine
 		// Property blocks per material slot; -1 is the whole-renderer block.
 		internal readonly Dictionary<int, MaterialPropertyBlock> blocks = new Dictionary<int, MaterialPropertyBlock>();
 		public bool enabled { get; set; } = true;
-		public bool isVisible => enabled && gameObject.activeInHierarchy;
 		public Material[] sharedMaterials { get => (Material[])shared.Clone(); set { shared = value == null ? new Material[0] : (Material[])value.Clone(); instanced = false; } }
 		public Material sharedMaterial { get => shared.Length > 0 ? shared[0] : null; set { if (shared.Length == 0) shared = new Material[1]; shared[0] = value; instanced = false; } }
 		/// <summary>As in the engine: the first access replaces the shared materials with per-renderer copies.</summary>
@@ -238,7 +233,6 @@ namespace UnityEngine
 			b.CopyFrom(properties);
 			blocks[materialIndex] = b;
 		}
-		public bool HasPropertyBlock() => blocks.Count > 0;
 	}
 
 	public partial class MeshRenderer : Renderer { }
@@ -259,7 +253,6 @@ namespace UnityEngine
 		public Vector3[] vertices { get; set; } = new Vector3[0];
 		public int[] triangles { get; set; } = new int[0];
 		public Vector2[] uv { get; set; } = new Vector2[0];
-		public int vertexCount => vertices.Length;
 		public void Clear() { vertices = new Vector3[0]; triangles = new int[0]; uv = new Vector2[0]; }
 	}
 }

@@ -16,7 +16,6 @@ namespace UnityEngine.UI
 	{
 		public Color color { get; set; } = Color.white;
 		public bool raycastTarget { get; set; } = true;
-		public RectTransform rectTransform => GetComponent<RectTransform>();
 	}
 
 	public partial class Image : Graphic { }

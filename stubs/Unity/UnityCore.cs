@@ -69,7 +69,6 @@ namespace UnityEngine
 		public bool activeSelf => activeSelfValue;
 		public bool activeInHierarchy => activeSelfValue && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 		public string tag { get; set; } = "Untagged";
-		public int layer { get; set; }
 		public void SetActive(bool value) => activeSelfValue = value;
 
 		public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
@@ -161,8 +160,6 @@ namespace UnityEngine
 			EngineLoop.Advance(co);
 			return co;
 		}
-		public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
-		public void StopAllCoroutines() { foreach (var co in EngineLoop.Coroutines.Where(c => c.owner == this)) co.done = true; }
 	}
 
 	/// <summary>The frame loop: Start, Update, LateUpdate and OnGUI on live behaviours, then coroutines.</summary>
@@ -233,7 +230,6 @@ namespace UnityEngine
 		public static float unscaledDeltaTime { get; internal set; } = 1f / 60f;
 		public static float realtimeSinceStartup { get; internal set; }
 		public static int frameCount { get; internal set; }
-		public static float timeScale { get; set; } = 1f;
 	}
 
 	public static partial class Debug
@@ -284,7 +280,6 @@ namespace UnityEngine
 			set => localPosition = parentValue == null ? value : parentValue.InverseTransformPoint(value);
 		}
 		public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
-		public Vector3 localEulerAngles { get => localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
 		public Vector3 lossyScale => parentValue == null ? localScale : Vector3.Scale(parentValue.lossyScale, localScale);
 		public Vector3 forward { get => rotation * Vector3.forward; set => rotation = Quaternion.LookRotation(value); }
 		public Vector3 right => rotation * Vector3.right;
@@ -296,10 +291,8 @@ namespace UnityEngine
 			var s = lossyScale;
 			return new Vector3(s.x == 0 ? 0 : local.x / s.x, s.y == 0 ? 0 : local.y / s.y, s.z == 0 ? 0 : local.z / s.z);
 		}
-		public Vector3 TransformDirection(Vector3 d) => rotation * d;
 		public void LookAt(Vector3 worldPosition) { var d = worldPosition - position; if (d.sqrMagnitude > 0) rotation = Quaternion.LookRotation(d); }
 		public void LookAt(Transform target) => LookAt(target.position);
-		public void Rotate(Vector3 eulers) => localRotation = localRotation * Quaternion.Euler(eulers);
 	}
 
 	public partial class RectTransform : Transform
