@@ -1,6 +1,7 @@
 /*
- * Registers the mod with BepInEx; loading only logs, while unloading tears down the damage-number
- * host, which the display otherwise creates on first use.
+ * Registers the mod with BepInEx; loading registers the display component with IL2CPP and patches
+ * the damage hook, while unloading tears down the damage-number host, which the display otherwise
+ * creates on first use.
  */
 using BepInEx;
 using BepInEx.Unity.IL2CPP;
@@ -22,6 +23,9 @@ public class DamageNumbersPlugin : BasePlugin
 
     public override void Load()
     {
+        // The display is added with AddComponent<DamageNumbersDisplay> on the first hit's Ensure,
+        // so IL2CPP must know the type first.
+        Il2CppInterop.Runtime.Injection.ClassInjector.RegisterTypeInIl2Cpp<DamageNumbersDisplay>();
         _harmony = new Harmony(PluginGuid);
         _harmony.CreateClassProcessor(typeof(DamageNumbersPatches)).Patch();
         Log.LogInfo($"{PluginGuid} {PluginVersion} loaded");
