@@ -18,17 +18,27 @@ namespace Midenor.Tests
 			File.WriteAllBytes(Path.Combine(folder, "BUS7.png"), skin.EncodeToPNG());
 
 			var original = new Texture2D(4, 4);
-			var body = new GameObject("Body").AddComponent<MidenorVehiclePart>();
-			body.sourcePartNumber = "BUS7";
-			var renderer = body.gameObject.AddComponent<MeshRenderer>();
-			renderer.sharedMaterials = new[] { new Material(new Shader()) { name = "Paint", mainTexture = original } };
-			var bus = new GameObject("Bus").AddComponent<MidenorVehicle>();
-			bus.BODY = body;
-			bus.Start();
+			var renderer = StartBus(original);
 
 			Assert.Equal(2, renderer.sharedMaterials[0].mainTexture.width);
 			Host.Unload();
 			Assert.Same(original, renderer.sharedMaterials[0].mainTexture);
+
+			// A bus that starts after Unload keeps its own texture.
+			var own = new Texture2D(4, 4);
+			Assert.Same(own, StartBus(own).sharedMaterials[0].mainTexture);
+		}
+
+		private static MeshRenderer StartBus(Texture2D texture)
+		{
+			var body = new GameObject("Body").AddComponent<MidenorVehiclePart>();
+			body.sourcePartNumber = "BUS7";
+			var renderer = body.gameObject.AddComponent<MeshRenderer>();
+			renderer.sharedMaterials = new[] { new Material(new Shader()) { name = "Paint", mainTexture = texture } };
+			var bus = new GameObject("Bus").AddComponent<MidenorVehicle>();
+			bus.BODY = body;
+			bus.Start();
+			return renderer;
 		}
 	}
 }

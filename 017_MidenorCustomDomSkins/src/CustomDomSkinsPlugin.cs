@@ -1,9 +1,11 @@
 /*
- * Registers the plugin with BepInEx. Nothing happens at load; on unload, every skin this mod
- * swapped in is put back before the base unload runs.
+ * Registers the plugin with BepInEx. Load patches MidenorVehicle.Start so that each bus that starts
+ * gets its skin; on unload, that patch is removed and every skin this mod swapped in is put back
+ * before the base unload runs.
  */
 using BepInEx;
 using BepInEx.Unity.IL2CPP;
+using HarmonyLib;
 
 namespace Midenor.CustomDomSkins
 {
@@ -23,6 +25,7 @@ namespace Midenor.CustomDomSkins
         public override bool Unload()
         {
             // Runs before base.Unload so the originals return while the plugin is still loaded.
+            new global::HarmonyLib.Harmony(PluginGuid).UnpatchSelf();
             DomSkinReplacer.Restore();
             return base.Unload();
         }
