@@ -21,6 +21,9 @@ namespace Midenor.Tests
 			player.ThirdPersonRenderer = player.gameObject.AddComponent<SkinnedMeshRenderer>();
 			player.ThirdPersonRenderer.materials = new[] { "Ranger", "Engi", "Medic" }
 				.Select(o => Scenarios.Clothes($"MAT_Pioneer_{o}_Clothes", Scenarios.Solid($"DIF_Pioneer_Clothes_{o}", 7, 0, 0))).ToArray();
+			// The first-person renderer still holds the shared asset, not yet a per-renderer copy.
+			player.FirstPersonRenderer = new GameObject("FirstPerson").AddComponent<SkinnedMeshRenderer>();
+			player.FirstPersonRenderer.sharedMaterials = new[] { Scenarios.Clothes("MAT_Pioneer_Ranger_Clothes_FP", Scenarios.Solid("DIF_Pioneer_Clothes_Ranger_FP", 7, 0, 0)) };
 			ModAPI.OnPlayerStartedClient?.Invoke(player);
 			return player.ThirdPersonRenderer.sharedMaterials;
 		}
@@ -37,13 +40,15 @@ namespace Midenor.Tests
 			if (Directory.Exists(folder)) Directory.Delete(folder, true);
 			WritePng("ranger.png", 100);
 			WritePng("engineer.png", 200);
-			var materials = StartPlayer(out _);
+			var materials = StartPlayer(out var player);
 			Assert.Equal(new byte[] { 100, 200, 7 }, materials.Select(m => ((Texture2D)m.mainTexture).GetPixels32()[0].r));
+			Assert.Equal(100, ((Texture2D)player.FirstPersonRenderer.sharedMaterials[0].mainTexture).GetPixels32()[0].r);
 			Assert.True(File.Exists(Path.Combine(folder, "medic.png")));
 
 			Host.Unload();
 			Assert.All(materials, m => Assert.Equal(7, ((Texture2D)m.mainTexture).GetPixels32()[0].r));
 			Assert.Equal("DIF_Pioneer_Clothes_Ranger", materials[0].mainTexture.name);
+			Assert.All(player.FirstPersonRenderer.sharedMaterials, m => Assert.Equal("DIF_Pioneer_Clothes_Ranger_FP", m.mainTexture.name));
 			Directory.Delete(folder, true);
 		}
 

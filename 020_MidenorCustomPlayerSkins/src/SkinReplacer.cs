@@ -251,11 +251,14 @@ namespace Midenor.CustomPlayerSkins
         private static int ApplyRenderer(Renderer renderer)
         {
             if (renderer == null) return 0;
-            int applied = ApplyMaterialSlots(
-                renderer, (Material[])renderer.sharedMaterials, false);
+            var shared = (Material[])renderer.sharedMaterials;
             // renderer.materials returns per-renderer instances, so the property block is set as
-            // well. The sharedMaterials pass covers the assets the game reuses.
-            applied += ApplyMaterialSlots(renderer, (Material[])renderer.materials, true);
+            // well. They are read before the sharedMaterials pass changes the assets they are copied
+            // from, so each copy records the game's texture as its original.
+            var instances = (Material[])renderer.materials;
+            // The sharedMaterials pass covers the assets the game reuses.
+            int applied = ApplyMaterialSlots(renderer, shared, false);
+            applied += ApplyMaterialSlots(renderer, instances, true);
             return applied;
         }
 
