@@ -25,6 +25,13 @@ internal static partial class WeaponSkinReplacer
 
     public static void ApplyPlayer(MidenorPlayer player)
     {
+        // With the mod turned off, the game's textures are put back and no skin is set.
+        if (!CustomWeaponSkinsPlugin.Enabled.Value)
+        {
+            Restore();
+            return;
+        }
+
         // If any one of these states holds, the method calls Restore and returns, so no skin is
         // set.
         if (player.isDead || player.isBoss || player.personality == PlayerPersonality.Sayan ||
@@ -126,6 +133,10 @@ internal static partial class WeaponSkinReplacer
     public static void Redirect(ref Texture value)
     {
         if (value == null || value.name == null)
+            return;
+
+        // With the mod turned off, the value is left as it is.
+        if (!CustomWeaponSkinsPlugin.Enabled.Value)
             return;
 
         // A texture without an active skin, or one that is not a Texture2D and so becomes null

@@ -66,12 +66,26 @@ internal static class WeaponProceduralSkin
                 controller.original = controller.texture = texture;
     }
 
-    /// <summary>A procedural skin set after its skin was dropped is discarded; its controllers fall back to the original.</summary>
+    /// <summary>
+    /// A procedural texture is held by its skin from when it is built for it (no weapon wears it yet)
+    /// while a skin of its name is active. One that a weapon wears after that skin went was dropped
+    /// with it, so it is discarded here and its controllers fall back to the original.
+    /// </summary>
     public static void Restore(Texture2D? value)
     {
-        if (value != null && Procedural.Remove(value))
-            UnityEngine.Object.Destroy(value);
+        if (value == null || !Procedural.Contains(value) || WeaponSkinReplacer.HasActiveSkin(value.name))
+            return;
+        if (!UnityEngine.Object.FindObjectsOfType<MaterialTextureController>().Any(controller => controller.renderer != null && controller.texture == value))
+            return;
+        Procedural.Remove(value);
+        UnityEngine.Object.Destroy(value);
     }
+}
+
+internal static partial class WeaponSkinReplacer
+{
+    /// <summary>Whether Redirect would find an active skin under the name.</summary>
+    public static bool HasActiveSkin(string name) => ActiveSkins.ContainsKey(name);
 }
 
 /// <summary>Sits beside a weapon renderer; puts the original texture back once the skin is gone.</summary>
@@ -88,6 +102,9 @@ internal class MaterialTextureController : MonoBehaviour
 
     private void LateUpdate()
     {
+        // A procedural skin worn after its skin went is discarded first, so the original comes back.
+        if (renderer != null)
+            WeaponProceduralSkin.Restore(texture as Texture2D);
         if (renderer != null && original != null && texture == null)
             texture = original;
     }

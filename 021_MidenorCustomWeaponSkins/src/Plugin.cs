@@ -18,6 +18,9 @@ public partial class CustomWeaponSkinsPlugin : BasePlugin
     public override void Load()
     {
         LogSource = Log; Enabled = Config.Bind("Skin", "Enabled", true, "Replace each player weapon with its own PNG in the WeaponSkins folder next to this plugin.");
+        // MaterialTextureController is added with AddComponent when a player's skins are applied,
+        // so IL2CPP must know the type first.
+        Il2CppInterop.Runtime.Injection.ClassInjector.RegisterTypeInIl2Cpp<MaterialTextureController>();
         _harmony = new Harmony(PluginGuid);
         // Both SetTexture overloads are patched because callers may pass the property by name or
         // by ID; a null lookup just skips that overload.

@@ -19,9 +19,11 @@ namespace Midenor.Host
 			var gloves = WeaponRenderer(player, "gloves");
 			ModAPI.OnPlayerStartedClient?.Invoke(player);
 			Console.WriteLine($"[WeaponSkins] camo1 -> {rifle.material.mainTexture.width}px, gloves -> {gloves.material.mainTexture.name}, instructions written={File.Exists(Path.Combine(Paths.PluginPath, "weapon-skin-instructions.txt"))}");
+			host.Frames(1);
+			Console.WriteLine($"[WeaponSkins] one frame later gloves wear {(gloves.material.mainTexture != null ? "a live " + gloves.material.mainTexture.name : "nothing (destroyed)")}");
 		}
 
-		static Renderer WeaponRenderer(MidenorPlayer player, string texture)
+		public static Renderer WeaponRenderer(MidenorPlayer player, string texture)
 		{
 			var renderer = new GameObject(texture).AddComponent<MeshRenderer>();
 			renderer.transform.SetParent(player.transform);
