@@ -25,16 +25,10 @@ internal static partial class WeaponSkinReplacer
 
     public static void ApplyPlayer(MidenorPlayer player)
     {
-        // With the mod turned off, the game's textures are put back and no skin is set.
-        if (!CustomWeaponSkinsPlugin.Enabled.Value)
-        {
-            Restore();
-            return;
-        }
-
-        // If any one of these states holds, the method calls Restore and returns, so no skin is
-        // set.
-        if (player.isDead || player.isBoss || player.personality == PlayerPersonality.Sayan ||
+        // If the mod is turned off or any one of these states holds, the method calls Restore and
+        // returns, so no skin is set.
+        if (!CustomWeaponSkinsPlugin.Enabled.Value ||
+            player.isDead || player.isBoss || player.personality == PlayerPersonality.Sayan ||
             player.IsGhostMode || player.IsTeleporting() || player.hitStun > 0 || player.hitInvincibleTime > 0)
         {
             Restore();
@@ -132,11 +126,8 @@ internal static partial class WeaponSkinReplacer
 
     public static void Redirect(ref Texture value)
     {
-        if (value == null || value.name == null)
-            return;
-
-        // With the mod turned off, the value is left as it is.
-        if (!CustomWeaponSkinsPlugin.Enabled.Value)
+        // A missing value, or the mod turned off, leaves the value as it is.
+        if (value == null || value.name == null || !CustomWeaponSkinsPlugin.Enabled.Value)
             return;
 
         // A texture without an active skin, or one that is not a Texture2D and so becomes null

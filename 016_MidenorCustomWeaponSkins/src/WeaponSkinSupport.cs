@@ -102,10 +102,11 @@ internal class MaterialTextureController : MonoBehaviour
 
     private void LateUpdate()
     {
+        if (renderer == null)
+            return;
         // A procedural skin worn after its skin went is discarded first, so the original comes back.
-        if (renderer != null)
-            WeaponProceduralSkin.Restore(texture as Texture2D);
-        if (renderer != null && original != null && texture == null)
+        WeaponProceduralSkin.Restore(texture as Texture2D);
+        if (original != null && texture == null)
             texture = original;
     }
 }
