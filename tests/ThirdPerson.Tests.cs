@@ -35,6 +35,16 @@ namespace Midenor.Tests
 			Assert.Equal(new Vector3(0f, 1.6f, 0f), camera.transform.localPosition);
 			Assert.Equal(350f, player.transform.eulerAngles.y, 1);
 
+			// A boss's motor steps its rotation in the same frame and is left alone.
+			var boss = new GameObject("Ana").AddComponent<AnaBoss>();
+			boss.CurrentMouseLookDelta = 10f;
+			var bossController = boss.gameObject.AddComponent<MidenorCharacterController>();
+			bossController.TargetBody = boss.transform;
+			boss.transform.rotation = Quaternion.Euler(0f, 90f, 0f);
+			var bossRotation = boss.transform.rotation;
+			bossController.UpdateRotation(ref bossRotation, Time.deltaTime);
+			Assert.Equal(90f, bossRotation.eulerAngles.y, 1);
+
 			Host.Unload();
 			Assert.Equal(new Vector3(0f, 1.6f, 0f), Frame());
 			Assert.Equal(350f, player.transform.eulerAngles.y, 1);

@@ -52,7 +52,7 @@ public static void TickBody()
 
 public static void RememberBody(MidenorCharacterController controller,Quaternion currentRotation)
 {
-	var player=controller.Actor.Cast<MidenorPlayer>();
+	var player=controller.Actor.TryCast<MidenorPlayer>();
 	// Only the tracked local player in third person is recorded, and the stored controller and
 	// rotation then gate HoldBodyFacing.
 	if(player==null||player!=rig.Player||!rig.Active||IsFirstPerson) return;
