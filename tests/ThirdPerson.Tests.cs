@@ -1,6 +1,7 @@
 using System.Linq;
 using Midenor.Host;
 using Midenor.MatchFlow.Types;
+using Midenor.Modding;
 using Midenor.ThirdPerson;
 using Midenor.Types.CharacterSetup;
 using UnityEngine;
@@ -48,6 +49,28 @@ namespace Midenor.Tests
 			Host.Unload();
 			Assert.Equal(new Vector3(0f, 1.6f, 0f), Frame());
 			Assert.Equal(350f, player.transform.eulerAngles.y, 1);
+		}
+
+		[Fact]
+		public void A_camera_drawn_before_the_target_exists_or_cut_off_by_unload_is_later_offset_from_where_it_stands()
+		{
+			StartLocalPlayer();
+			var rig = player.GetComponent<CharacterRig>();
+			var target = rig.thirdPersonCameraTarget;
+			rig.thirdPersonCameraTarget = null;
+			Assert.Equal(new Vector3(0f, 1.6f, 0f), Frame());
+			rig.thirdPersonCameraTarget = target;
+			Assert.Equal(new Vector3(0.5f, 1.8f, -1.5f), Frame());
+			Assert.Equal(new Vector3(0f, 1.6f, 0f), camera.transform.localPosition);
+
+			// The plug-in unloads while the camera renders, then the game lowers the camera and loads it again.
+			ThirdPersonPatches.AfterBeginCamera(default, camera);
+			Host.Unload();
+			camera.transform.localPosition = new Vector3(0f, 1f, 0f);
+			Host.Load(typeof(ThirdPersonPlugin));
+			ModAPI.OnPlayerStartedClient?.Invoke(player);
+			Assert.Equal(new Vector3(0.5f, 1.2f, -1.5f), Frame());
+			Assert.Equal(new Vector3(0f, 1f, 0f), camera.transform.localPosition);
 		}
 
 		[Fact]

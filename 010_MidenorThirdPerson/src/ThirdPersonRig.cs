@@ -41,6 +41,7 @@ public static void Shutdown()
 	rig.Player=null;
 	rig.Active=false;
 	rig.Cameras.Clear();
+	rig.Saved.Clear();
 	rig.Body=null;
 	rig.Carry.Clear();
 }
@@ -94,12 +95,14 @@ public static void PushView(Camera camera)
 {
 	// If Add returns false for a camera that is already tracked, the camera is not offset a second
 	// time.
-	if(!Offsets||!rig.Cameras.Add(camera)||PlayerRig==null) return;
+	if(!Offsets||PlayerRig==null||!rig.Cameras.Add(camera)) return;
 	// The index assumes Saved holds one entry per earlier camera, so the position saved below
 	// lands at the same index.
 	var index=rig.Cameras.Count-1;
 	var target=IsFirstPerson?PlayerRig.firstPersonCameraTarget:PlayerRig.thirdPersonCameraTarget;
-	if(target==null) return;
+	// A camera left without an offset is not tracked either, so no camera stays tracked without a
+	// saved position.
+	if(target==null){rig.Cameras.RemoveAt(index);return;}
 	var body=PlayerRig.transform.InverseTransformDirection(target.forward);
 	var normalized=new Vector3(body.x,0f,body.z).normalized;
 	// A target looking straight up or down flattens to zero, so it falls back to forward and an
