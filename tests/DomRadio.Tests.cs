@@ -38,6 +38,10 @@ namespace Midenor.Tests
 			music.EventInstances[0].getPaused(out var held);
 			Assert.Equal(new Vector3(3f, 1f, 4f), at.position);
 			Assert.True(held);
+			// Fully obstructed at no distance: 20 dB down.
+			MyPlayer.Instance.Occludable.Report(0f, 1f);
+			sound.getVolume(out var volume);
+			Assert.Equal(0.1f, volume, 3);
 
 			TapQ();
 			music.EventInstances[0].getPaused(out held);

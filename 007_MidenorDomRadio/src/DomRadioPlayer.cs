@@ -150,7 +150,7 @@ public partial class DomRadioPlayer : MonoBehaviour
         // Pins this player in a GCHandle so the static callback can reach it; the handle is freed
         // when FMOD reports DESTROYED.
         playback.setUserData(GCHandle.ToIntPtr(GCHandle.Alloc(this)));
-        playback.setCallback(OnPlaybackEvent,
+        playback.setCallback(PlaybackCallback,
             EVENT_CALLBACK_TYPE.DESTROYED | EVENT_CALLBACK_TYPE.STOPPED);
 
         DomRadioPlugin.Logger.LogInfo($"Dom Radio: {Path.GetFileName(clipPath)}");
@@ -215,14 +215,20 @@ public partial class DomRadioPlayer : MonoBehaviour
         if (!playback.isValid())
             return;
         // Example: distance 1 and obstruction 0 give -8 dB, so volume is 10^(-0.4), about 0.40;
-        // distance 0 gives full volume.
+        // distance 0 gives full volume, and each unit of obstruction takes 20 dB more off.
         var distanceDb = -7.5f * e.Distance * e.Distance - 0.5f * e.Distance;
-        playback.setVolume(Mathf.Pow(10f, (distanceDb + e.Obstruction * 20f) / 20f));
+        playback.setVolume(Mathf.Pow(10f, (distanceDb - e.Obstruction * 20f) / 20f));
     }
 
     /// <summary>
+    /// The callback handed to FMOD, kept in a static field so the delegate outlives the native
+    /// pointer made from it.
+    /// </summary>
+    static readonly EVENT_CALLBACK PlaybackCallback = OnPlaybackEvent;
+
+    /// <summary>
     /// DESTROYED frees the handle stored in Play; STOPPED, the only other type registered, turns
-    /// the player off without a notice, and any exception there is swallowed.
+    /// the player off without a notice, and any exception there is logged.
     /// </summary>
     static FMOD.RESULT OnPlaybackEvent(EVENT_CALLBACK_TYPE type, IntPtr instance, IntPtr parameters)
     {
@@ -239,7 +245,10 @@ public partial class DomRadioPlayer : MonoBehaviour
                 new EventInstance(instance).getUserData(out var ptr);
                 ((DomRadioPlayer)GCHandle.FromIntPtr(ptr).Target).TurnOff(false);
             }
-            catch { }
+            catch (Exception e)
+            {
+                DomRadioPlugin.Logger.LogError($"turning off on stop failed: {e.GetType()}: {e.Message}");
+            }
         }
         return FMOD.RESULT.OK;
     }

@@ -3,8 +3,9 @@
  * walk every root object of the scene named by Helpers.sceneName. They pick the FMOD event
  * emitters whose event file name matches a fixed value and visit the child channel groups of each
  * emitter's event instances. Hold stores each group's mute state with the emitter's bus as FMOD
- * user data before muting it. Release reads that record back, so it expects Hold to have run
- * first. An exception logs a warning and skips the rest of that root object.
+ * user data before muting it. Release reads that record back and frees it; a group with no record
+ * (released already, or never held) is left alone. An exception logs a warning and skips the rest
+ * of that root object.
  */
 using System.IO;
 using System.Runtime.InteropServices;
@@ -98,12 +99,17 @@ internal static partial class GameMusic
                         {
                             channelGroup.getGroup(index, out var group);
                             group.getUserData(out var userData);
-                            var held = (HeldBus)GCHandle.FromIntPtr(userData).Target;
+                            if (userData == System.IntPtr.Zero)
+                                continue;
+                            var handle = GCHandle.FromIntPtr(userData);
+                            var held = (HeldBus)handle.Target;
                             // Groups recorded under another emitter's bus are left for that
                             // emitter's pass.
                             if (held.Bus.handle != source.Bus.handle)
                                 continue;
                             group.setMute(held.WasMuted);
+                            handle.Free();
+                            group.setUserData(System.IntPtr.Zero);
                         }
                     }
                 }

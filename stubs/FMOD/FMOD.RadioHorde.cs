@@ -72,6 +72,7 @@ namespace FMOD.Studio
 			return RESULT.OK;
 		}
 		public RESULT setVolume(float volume) { if (S == null) return RESULT.ERR_INVALID_HANDLE; S.Volume = volume; return RESULT.OK; }
+		public RESULT getVolume(out float volume) { volume = S?.Volume ?? 0f; return RESULT.OK; }
 		public RESULT setPaused(bool paused) { if (S == null) return RESULT.ERR_INVALID_HANDLE; S.Paused = paused; return RESULT.OK; }
 		public RESULT getPaused(out bool paused) { paused = S?.Paused ?? false; return RESULT.OK; }
 		public RESULT set3DAttributes(ATTRIBUTES_3D attributes) { if (S == null) return RESULT.ERR_INVALID_HANDLE; S.Attributes = attributes; return RESULT.OK; }

@@ -66,6 +66,8 @@ public partial class Occludable : MonoBehaviour
 		public float Obstruction;
 	}
 	public event EventHandler<OcclusionEventArgs> OnUpdate;
+	/// <summary>The game's occlusion pass: tells the subscribers how far and how blocked the sound is.</summary>
+	public void Report(float distance, float obstruction) => OnUpdate?.Invoke(this, new OcclusionEventArgs { Distance = distance, Obstruction = obstruction });
 }
 
 public partial class MyPlayer : MonoBehaviour
