@@ -12,6 +12,7 @@ namespace Midenor.Tests
 	public class PlayerSkinsTests : HostTest
 	{
 		private readonly string folder = Path.Combine(Path.GetDirectoryName(typeof(CustomPlayerSkinsPlugin).Assembly.Location), "CustomSkins");
+		private readonly Material firstPersonAsset = Scenarios.Clothes("MAT_Pioneer_Ranger_Clothes_FP", Scenarios.Solid("DIF_Pioneer_Clothes_Ranger_FP", 7, 0, 0));
 
 		private Material[] StartPlayer(out MidenorPlayer player)
 		{
@@ -23,7 +24,7 @@ namespace Midenor.Tests
 				.Select(o => Scenarios.Clothes($"MAT_Pioneer_{o}_Clothes", Scenarios.Solid($"DIF_Pioneer_Clothes_{o}", 7, 0, 0))).ToArray();
 			// The first-person renderer still holds the shared asset, not yet a per-renderer copy.
 			player.FirstPersonRenderer = new GameObject("FirstPerson").AddComponent<SkinnedMeshRenderer>();
-			player.FirstPersonRenderer.sharedMaterials = new[] { Scenarios.Clothes("MAT_Pioneer_Ranger_Clothes_FP", Scenarios.Solid("DIF_Pioneer_Clothes_Ranger_FP", 7, 0, 0)) };
+			player.FirstPersonRenderer.sharedMaterials = new[] { firstPersonAsset };
 			ModAPI.OnPlayerStartedClient?.Invoke(player);
 			return player.ThirdPersonRenderer.sharedMaterials;
 		}
@@ -44,11 +45,16 @@ namespace Midenor.Tests
 			Assert.Equal(new byte[] { 100, 200, 7 }, materials.Select(m => ((Texture2D)m.mainTexture).GetPixels32()[0].r));
 			Assert.Equal(100, ((Texture2D)player.FirstPersonRenderer.sharedMaterials[0].mainTexture).GetPixels32()[0].r);
 			Assert.True(File.Exists(Path.Combine(folder, "medic.png")));
+			// A second pioneer's renderer copies the first-person asset after the first one switched it.
+			var second = new GameObject("Second").AddComponent<MidenorPlayer>();
+			second.FirstPersonRenderer = second.gameObject.AddComponent<SkinnedMeshRenderer>();
+			second.FirstPersonRenderer.sharedMaterials = new[] { firstPersonAsset };
+			ModAPI.OnPlayerStartedClient?.Invoke(second);
 
 			Host.Unload();
 			Assert.All(materials, m => Assert.Equal(7, ((Texture2D)m.mainTexture).GetPixels32()[0].r));
 			Assert.Equal("DIF_Pioneer_Clothes_Ranger", materials[0].mainTexture.name);
-			Assert.All(player.FirstPersonRenderer.sharedMaterials, m => Assert.Equal("DIF_Pioneer_Clothes_Ranger_FP", m.mainTexture.name));
+			Assert.All(player.FirstPersonRenderer.sharedMaterials.Concat(second.FirstPersonRenderer.sharedMaterials), m => Assert.Equal("DIF_Pioneer_Clothes_Ranger_FP", m.mainTexture.name));
 			Directory.Delete(folder, true);
 		}
 
@@ -57,12 +63,19 @@ namespace Midenor.Tests
 		{
 			if (Directory.Exists(folder)) Directory.Delete(folder, true);
 			WritePng("ranger.png", 100);
+			// A backpack material is matched by its ranger texture alone, not by its name.
+			var backpackMaterial = Scenarios.Clothes("MAT_Pioneer_Backpack", Scenarios.Solid("DIF_Pioneer_Clothes_Ranger", 7, 0, 0));
 			var materials = StartPlayer(out var player);
+			var backpack = player.ThirdPersonBackpackRenderer = new GameObject("Backpack").AddComponent<MeshRenderer>();
+			backpack.sharedMaterials = new[] { backpackMaterial };
+			player.RefreshActiveModels();
 			WritePng("ranger.png", 150);
 			File.SetLastWriteTimeUtc(Path.Combine(folder, "ranger.png"), DateTime.UtcNow.AddMinutes(1));
 			Host.Frames(61);
 			player.RefreshActiveModels();
 			Assert.Equal(150, ((Texture2D)materials[0].mainTexture).GetPixels32()[0].r);
+			Assert.True(backpack.sharedMaterials[0].mainTexture != null);
+			Assert.Equal(150, ((Texture2D)backpack.sharedMaterials[0].mainTexture).GetPixels32()[0].r);
 			Host.Unload();
 			Directory.Delete(folder, true);
 		}

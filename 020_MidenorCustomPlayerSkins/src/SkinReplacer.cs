@@ -253,17 +253,17 @@ namespace Midenor.CustomPlayerSkins
             if (renderer == null) return 0;
             var shared = (Material[])renderer.sharedMaterials;
             // renderer.materials returns per-renderer instances, so the property block is set as
-            // well. They are read before the sharedMaterials pass changes the assets they are copied
-            // from, so each copy records the game's texture as its original.
+            // well. Each copy records the original of the asset in its slot, since an earlier
+            // renderer or skin may already have switched that asset before it was copied.
             var instances = (Material[])renderer.materials;
             // The sharedMaterials pass covers the assets the game reuses.
             int applied = ApplyMaterialSlots(renderer, shared, false);
-            applied += ApplyMaterialSlots(renderer, instances, true);
+            applied += ApplyMaterialSlots(renderer, instances, true, shared);
             return applied;
         }
 
         private static int ApplyMaterialSlots(
-            Renderer renderer, Material[] materials, bool propertyBlock)
+            Renderer renderer, Material[] materials, bool propertyBlock, Material[] sources = null)
         {
             if (materials == null) return 0;
             int applied = 0;
@@ -271,7 +271,7 @@ namespace Midenor.CustomPlayerSkins
             {
                 var outfit = Resolve(materials[i]);
                 if (outfit == null) continue;
-                applied += ApplyMaterial(materials[i]);
+                applied += ApplyMaterial(materials[i], sources?[i]);
                 // Any renderer with at least one matching slot is remembered, so
                 // ClearRendererOverrides can put the original texture back into its property block
                 // on revert.
@@ -293,7 +293,7 @@ namespace Midenor.CustomPlayerSkins
             return applied;
         }
 
-        private static int ApplyMaterial(Material material)
+        private static int ApplyMaterial(Material material, Material source = null)
         {
             var outfit = Resolve(material);
             if (outfit == null) return 0;
@@ -302,7 +302,9 @@ namespace Midenor.CustomPlayerSkins
             // would record the custom texture as the "original" and break reverting.
             if (!_originals.ContainsKey(id))
             {
-                var original = material.GetTexture("_MainTex");
+                var original = source != null && _originals.TryGetValue(source.GetInstanceID(), out var known)
+                    ? known
+                    : material.GetTexture("_MainTex");
                 _originals[id] = original;
                 _materials[id] = material;
                 // Sampling settings are copied once per material, from the first original seen for
@@ -325,6 +327,9 @@ namespace Midenor.CustomPlayerSkins
             // but still sample a known source texture.
             if (byName != null && byName.Texture != null) return byName;
             var current = material.GetTexture("_MainTex");
+            // A custom texture destroyed by a reload compares null; the material's original then
+            // decides.
+            if (current == null) _originals.TryGetValue(material.GetInstanceID(), out current);
             if (current == null) return null;
             for (int i = 0; i < Outfits.Length; i++)
             {
@@ -468,7 +473,9 @@ namespace Midenor.CustomPlayerSkins
             }
 
             // The old texture is destroyed only after the new one decoded. Materials still
-            // pointing at it are set to the new texture on the next apply.
+            // pointing at it are set to the new texture on the next apply. The new texture takes the
+            // sampling that the old one copied from the game's texture.
+            CopySampling(texture, outfit.Texture);
             if (outfit.Texture != null) UnityEngine.Object.Destroy(outfit.Texture);
             outfit.Texture = texture;
             outfit.WriteTimeUtc = time;
