@@ -99,10 +99,12 @@ internal static partial class WeaponSkinReplacer
     {
         foreach (var skin in UniqueSkins(ActiveSkins))
         {
-            if (skin?.DumpMaterial == null || !File.Exists(skin.DumpMaterial))
+            if (skin == null)
                 continue;
 
-            var dump = File.ReadAllText(skin.DumpMaterial);
+            // A skin with no dump file, such as swap_orange whose path is the folder, puts nothing
+            // back but still has its texture destroyed below.
+            var dump = skin.DumpMaterial != null && File.Exists(skin.DumpMaterial) ? File.ReadAllText(skin.DumpMaterial) : "";
             var lineEnd = dump.IndexOf('\n');
             // For "material:camo1\nabc", lineEnd is 14, name is "camo1", and "abc" is passed on;
             // the length check keeps the substring length from going negative.

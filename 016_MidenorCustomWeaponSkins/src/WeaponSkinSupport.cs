@@ -35,6 +35,8 @@ internal static class WeaponProceduralSkin
         }
         texture.SetPixels(pixels);
         texture.Apply();
+        // Textures a restore destroyed are dropped, so the set holds only live ones.
+        Procedural.RemoveWhere(built => built == null);
         Procedural.Add(texture);
         return texture;
     }
