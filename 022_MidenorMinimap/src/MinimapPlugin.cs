@@ -80,6 +80,10 @@ public class MinimapPlugin : BasePlugin
 
     public override bool Unload()
     {
+        ModAPI.OnClientStarted -= _onClientStarted;
+        ModAPI.OnClientStopped -= _onClientStopped;
+        ModAPI.OnPlayerStartedClient -= _onPlayerStarted;
+        ModAPI.OnPlayerStoppedClient -= _onPlayerStopped;
         LocalPlayer = null;
         if (MinimapDisplay.Instance != null)
             Object.Destroy(MinimapDisplay.Instance.gameObject);
