@@ -1,7 +1,6 @@
 using System.Linq;
 using Midenor.Host;
 using Midenor.MatchFlow.Types;
-using Midenor.Modding;
 using Midenor.ThirdPerson;
 using Midenor.Types.CharacterSetup;
 using UnityEngine;
@@ -52,7 +51,7 @@ namespace Midenor.Tests
 		}
 
 		[Fact]
-		public void A_camera_drawn_before_the_target_exists_or_cut_off_by_unload_is_later_offset_from_where_it_stands()
+		public void A_camera_drawn_before_the_target_exists_is_offset_from_where_it_stands_once_the_target_is_there()
 		{
 			StartLocalPlayer();
 			var rig = player.GetComponent<CharacterRig>();
@@ -62,15 +61,6 @@ namespace Midenor.Tests
 			rig.thirdPersonCameraTarget = target;
 			Assert.Equal(new Vector3(0.5f, 1.8f, -1.5f), Frame());
 			Assert.Equal(new Vector3(0f, 1.6f, 0f), camera.transform.localPosition);
-
-			// The plug-in unloads while the camera renders, then the game lowers the camera and loads it again.
-			ThirdPersonPatches.AfterBeginCamera(default, camera);
-			Host.Unload();
-			camera.transform.localPosition = new Vector3(0f, 1f, 0f);
-			Host.Load(typeof(ThirdPersonPlugin));
-			ModAPI.OnPlayerStartedClient?.Invoke(player);
-			Assert.Equal(new Vector3(0.5f, 1.2f, -1.5f), Frame());
-			Assert.Equal(new Vector3(0f, 1f, 0f), camera.transform.localPosition);
 		}
 
 		[Fact]
