@@ -45,22 +45,22 @@ internal static partial class HordeConfig
     private static GlobalEntries _g;
     internal static ConfigFile Config;
 
-    private static ConfigEntry<int> IntEntry(ConfigFile c, string section, FieldDef f)
-        => c.Bind(section, f.Key, f.IntDefault, new ConfigDescription(f.Key, new AcceptableValueRange<int>(f.IntMin, f.IntMax)));
-    private static ConfigEntry<float> FloatEntry(ConfigFile c, string section, FieldDef f)
-        => c.Bind(section, f.Key, f.FloatDefault, new ConfigDescription(f.Key, new AcceptableValueRange<float>(f.FloatMin, f.FloatMax)));
+    private static ConfigEntry<int> IntEntry(ConfigFile config, string section, FieldDef f)
+        => config.Bind(section, f.Key, f.IntDefault, new ConfigDescription(f.Key, new AcceptableValueRange<int>(f.IntMin, f.IntMax)));
+    private static ConfigEntry<float> FloatEntry(ConfigFile config, string section, FieldDef f)
+        => config.Bind(section, f.Key, f.FloatDefault, new ConfigDescription(f.Key, new AcceptableValueRange<float>(f.FloatMin, f.FloatMax)));
 
     private static void BindEntries(ConfigFile config)
     {
         Config = config;
-        var g = _g = new GlobalEntries();
-        ConfigEntry<float> F(FieldDef f) { g.All.Add(f.Key); return FloatEntry(config, "Global", f); }
-        ConfigEntry<int> I(string key) { g.All.Add(key); return IntEntry(config, "Global", FieldDefs.First(f => f.Key == key)); }
-        ConfigEntry<float> D(string key) => F(FieldDefs.First(f => f.Key == key));
-        g.PopulationMultiplier = D("population"); g.StatMultiplier = D("stat"); g.BudgetPopulation = F(BudgetDef);
-        g.MinGroup = I("minGroup"); g.MaxGroup = I("maxGroup"); g.EliteChance = I("elite"); g.SpawnCap = I("spawnCap");
-        g.MinDelay = D("minDelay"); g.MaxDelay = D("maxDelay"); g.DifficultyScale = D("difficultyScale");
-        g.SpeedBonus = D("speedBonus"); g.Distance = D("distance"); g.PlayerBudget = D("playerBudget"); g.TriggerRange = D("triggerRange");
+        var global = _g = new GlobalEntries();
+        ConfigEntry<float> GlobalFloat(FieldDef f) { global.All.Add(f.Key); return FloatEntry(config, "Global", f); }
+        ConfigEntry<int> GlobalInt(string key) { global.All.Add(key); return IntEntry(config, "Global", FieldDefs.First(f => f.Key == key)); }
+        ConfigEntry<float> GlobalFloatOf(string key) => GlobalFloat(FieldDefs.First(f => f.Key == key));
+        global.PopulationMultiplier = GlobalFloatOf("population"); global.StatMultiplier = GlobalFloatOf("stat"); global.BudgetPopulation = GlobalFloat(BudgetDef);
+        global.MinGroup = GlobalInt("minGroup"); global.MaxGroup = GlobalInt("maxGroup"); global.EliteChance = GlobalInt("elite"); global.SpawnCap = GlobalInt("spawnCap");
+        global.MinDelay = GlobalFloatOf("minDelay"); global.MaxDelay = GlobalFloatOf("maxDelay"); global.DifficultyScale = GlobalFloatOf("difficultyScale");
+        global.SpeedBonus = GlobalFloatOf("speedBonus"); global.Distance = GlobalFloatOf("distance"); global.PlayerBudget = GlobalFloatOf("playerBudget"); global.TriggerRange = GlobalFloatOf("triggerRange");
 
         _map.Clear();
         foreach (var d in Districts)

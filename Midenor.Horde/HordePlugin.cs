@@ -49,36 +49,36 @@ public class HordePlugin : BasePlugin
         Type t;
 
         t = typeof(SpawnSystem); Type p = typeof(HordePatches);
-        var awake = t.GetMethod("Awake", CS.bf); if (awake != null) harmony.Patch(awake, null, new HarmonyMethod(p.GetMethod("AfterSpawnSystemAwake")));
-        var ready = t.GetMethod("Ready", CS.bf); if (ready != null) harmony.Patch(ready, null, new HarmonyMethod(p.GetMethod("AfterSpawnSystemReady")));
+        var awake = t.GetMethod("Awake", HookLookup.AnyMember); if (awake != null) harmony.Patch(awake, null, new HarmonyMethod(p.GetMethod("AfterSpawnSystemAwake")));
+        var ready = t.GetMethod("Ready", HookLookup.AnyMember); if (ready != null) harmony.Patch(ready, null, new HarmonyMethod(p.GetMethod("AfterSpawnSystemReady")));
 
         t = typeof(SpawnZone);
-        var sstart = t.GetMethod("ServerStart", CS.bf); if (sstart != null) harmony.Patch(sstart,
+        var sstart = t.GetMethod("ServerStart", HookLookup.AnyMember); if (sstart != null) harmony.Patch(sstart,
             new HarmonyMethod(p.GetMethod("BeforeZoneServerStart")), new HarmonyMethod(p.GetMethod("AfterZoneServerStart")));
         // Save and load each get a prefix and a postfix, which together wrap the game's method
         // with the 40 write and the restore.
-        var saveZones = t.GetMethod("SaveZonesOnServer", CS.bf); if (saveZones != null) harmony.Patch(saveZones,
+        var saveZones = t.GetMethod("SaveZonesOnServer", HookLookup.AnyMember); if (saveZones != null) harmony.Patch(saveZones,
             new HarmonyMethod(p.GetMethod("BeforeSaveZones")), new HarmonyMethod(p.GetMethod("AfterSaveZones")));
-        var loadZones = t.GetMethod("LoadZonesFromServer", CS.bf); if (loadZones != null) harmony.Patch(loadZones,
+        var loadZones = t.GetMethod("LoadZonesFromServer", HookLookup.AnyMember); if (loadZones != null) harmony.Patch(loadZones,
             new HarmonyMethod(p.GetMethod("BeforeLoadZones")), new HarmonyMethod(p.GetMethod("AfterLoadZones")));
 
-        var readLeft = typeof(ClientZoneBase).GetMethod("GetNbEnemiesLeftForZone", CS.bf);
+        var readLeft = typeof(ClientZoneBase).GetMethod("GetNbEnemiesLeftForZone", HookLookup.AnyMember);
         if (readLeft != null) harmony.Patch(readLeft, null, new HarmonyMethod(p.GetMethod("AfterReadEnemiesLeft")));
-        var writeLeft = typeof(ClientZoneBase).GetMethod("SetNbEnemiesLeftForZone", CS.bf);
+        var writeLeft = typeof(ClientZoneBase).GetMethod("SetNbEnemiesLeftForZone", HookLookup.AnyMember);
         // There is only a prefix here, so the count is rescaled before the game stores it.
         if (writeLeft != null) harmony.Patch(writeLeft,
             new HarmonyMethod(p.GetMethod("BeforeWriteEnemiesLeft")), null);
 
         t = typeof(EnemyControlAStar);
         // NetworkedStart is preferred; ServerStart is used only when no NetworkedStart is found.
-        var eStart = t.GetMethod("NetworkedStart", CS.bf) ?? t.GetMethod("ServerStart", CS.bf);
+        var eStart = t.GetMethod("NetworkedStart", HookLookup.AnyMember) ?? t.GetMethod("ServerStart", HookLookup.AnyMember);
         if (eStart != null) harmony.Patch(eStart, null, new HarmonyMethod(p.GetMethod("AfterEnemyServerStart")));
-        var eClStart = t.GetMethod("ClientWithoutServerStart", CS.bf);
+        var eClStart = t.GetMethod("ClientWithoutServerStart", HookLookup.AnyMember);
         if (eClStart != null) harmony.Patch(eClStart, null, new HarmonyMethod(p.GetMethod("AfterEnemyClientStart")));
-        var eStop = t.GetMethod("ServerStop", CS.bf);
+        var eStop = t.GetMethod("ServerStop", HookLookup.AnyMember);
         if (eStop != null) harmony.Patch(eStop, null, new HarmonyMethod(p.GetMethod("AfterEnemyServerStop")));
 
-        var rd = typeof(PawnStatus).GetMethod("IsReceivingDamage", CS.bf);
+        var rd = typeof(PawnStatus).GetMethod("IsReceivingDamage", HookLookup.AnyMember);
         if (rd != null) harmony.Patch(rd, null, new HarmonyMethod(p.GetMethod("AfterReadDamage")));
 
         Log.LogInfo("Midenor Horde loaded (EnemyAStarRB hooks).");

@@ -14,9 +14,9 @@ using UnityEngine;
 
 namespace Midenor.Horde;
 
-internal static class CS
+internal static class HookLookup
 {
-    public const BindingFlags bf = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
+    public const BindingFlags AnyMember = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
 }
 
 internal static class HordeRebalance
