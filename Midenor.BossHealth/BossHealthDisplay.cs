@@ -109,62 +109,62 @@ namespace Midenor.BossHealth
         /// </summary>
         private sealed class AnaFight : Fight
         {
-            private readonly AnaBoss _b;
+            private readonly AnaBoss _boss;
 
-            public AnaFight(AnaBoss boss) { _b = boss; Name = "Ana"; }
+            public AnaFight(AnaBoss boss) { _boss = boss; Name = "Ana"; }
 
             public override bool StillGoing(out float ratio)
             {
-                ratio = _b != null ? RatioOf(_b.Health, _b.MaxHealth) : 0f;
-                return _b != null && _b.Health > 0f;
+                ratio = _boss != null ? RatioOf(_boss.Health, _boss.MaxHealth) : 0f;
+                return _boss != null && _boss.Health > 0f;
             }
 
-            public override bool IsImmune() => _b != null && _b.Invulnerable;
+            public override bool IsImmune() => _boss != null && _boss.Invulnerable;
         }
 
         private sealed class VesnaFight : Fight
         {
-            private readonly VesnaBoss _b;
+            private readonly VesnaBoss _boss;
 
-            public VesnaFight(VesnaBoss boss) { _b = boss; Name = "Vesna"; }
+            public VesnaFight(VesnaBoss boss) { _boss = boss; Name = "Vesna"; }
 
             public override bool StillGoing(out float ratio)
             {
-                ratio = _b != null ? RatioOf(_b.Health, _b.MaxHealth) : 0f;
-                return _b != null && _b.Health > 0f;
+                ratio = _boss != null ? RatioOf(_boss.Health, _boss.MaxHealth) : 0f;
+                return _boss != null && _boss.Health > 0f;
             }
 
-            public override bool IsImmune() => _b != null && _b.Invulnerable;
+            public override bool IsImmune() => _boss != null && _boss.Invulnerable;
         }
 
         private sealed class MetalskyFight : Fight
         {
-            private readonly MetalskyBoss _b;
+            private readonly MetalskyBoss _boss;
 
-            public MetalskyFight(MetalskyBoss boss) { _b = boss; Name = "Metalsky"; }
+            public MetalskyFight(MetalskyBoss boss) { _boss = boss; Name = "Metalsky"; }
 
             public override bool StillGoing(out float ratio)
             {
-                ratio = _b != null ? RatioOf(_b.Health, _b.MaxHealth) : 0f;
-                return _b != null && _b.Health > 0f;
+                ratio = _boss != null ? RatioOf(_boss.Health, _boss.MaxHealth) : 0f;
+                return _boss != null && _boss.Health > 0f;
             }
 
-            public override bool IsImmune() => _b != null && _b.Invulnerable;
+            public override bool IsImmune() => _boss != null && _boss.Invulnerable;
         }
 
         private sealed class TeofanFight : Fight
         {
-            private readonly TeofanBossBrain _b;
+            private readonly TeofanBossBrain _brain;
 
-            public TeofanFight(TeofanBossBrain brain) { _b = brain; Name = "Teofan"; }
+            public TeofanFight(TeofanBossBrain brain) { _brain = brain; Name = "Teofan"; }
 
             public override bool StillGoing(out float ratio)
             {
-                ratio = _b != null ? RatioOf(_b.Health, _b.MaxHealth) : 0f;
-                return _b != null && !_b.Dead && _b.Health > 0f;
+                ratio = _brain != null ? RatioOf(_brain.Health, _brain.MaxHealth) : 0f;
+                return _brain != null && !_brain.Dead && _brain.Health > 0f;
             }
 
-            public override bool IsImmune() => _b != null && _b.Invulnerable;
+            public override bool IsImmune() => _brain != null && _brain.Invulnerable;
         }
     }
 }

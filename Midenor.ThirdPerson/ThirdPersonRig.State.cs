@@ -52,7 +52,6 @@ internal sealed class TrackedCameras:List<Camera> {
 		base.Add(camera);
 		return true;
 	}
-	public int ComputeIndex(Camera camera)=>IndexOf(camera);
 }
 
 internal class CameraCollisionGuard:MonoBehaviour {
@@ -68,5 +67,4 @@ internal class ThirdPersonPump:MonoBehaviour {
 internal static class ThirdPersonExtensions {
 	public static float Min(this float value,float limit)=>System.Math.Min(value,limit);
 	public static float Max(this float value,float limit)=>System.Math.Max(value,limit);
-	public static void Clear(this ref Quaternion rotation)=>rotation=default;
 }

@@ -43,7 +43,7 @@ public static void Shutdown()
 	rig.Cameras.Clear();
 	rig.Saved.Clear();
 	rig.Body=null;
-	rig.Carry.Clear();
+	rig.Carry=default;
 }
 
 public static void TickBody()
@@ -112,7 +112,7 @@ public static void PushView(Camera camera)
 	rig.Saved.Add(camera.transform.localPosition);
 	// Example: a target facing body-right flattens to (1,0,0), giving an angle of 90 and a cross
 	// product y of +1, so the offset (x, y, -z) is turned +90 degrees about up.
-	camera.transform.localPosition=rig.Saved[index]+Quaternion.AngleAxis(angle*Mathf.Sign(Vector3.Cross(Vector3.forward,normalized).y),Vector3.up)*new Vector3((float)ShoulderOffset.x,(float)ShoulderOffset.y,(float)-ShoulderOffset.z);
+	camera.transform.localPosition=rig.Saved[index]+Quaternion.AngleAxis(angle*Mathf.Sign(Vector3.Cross(Vector3.forward,normalized).y),Vector3.up)*new Vector3(ShoulderOffset.x,ShoulderOffset.y,-ShoulderOffset.z);
 	var go=camera.gameObject;
 	if(!go.TryGetComponent<CameraCollisionGuard>(out var guard))
 	guard=go.AddComponent<CameraCollisionGuard>();
@@ -122,7 +122,7 @@ public static void PushView(Camera camera)
 
 public static void PopView(Camera camera)
 {
-	var index=rig.Cameras.ComputeIndex(camera);
+	var index=rig.Cameras.IndexOf(camera);
 	if(index<0) return;
 	var guard=camera.gameObject.GetComponent<CameraCollisionGuard>();
 	if(guard!=null) UnityEngine.Component.Destroy(guard);
@@ -147,23 +147,22 @@ private static void ClearPlayer(MidenorPlayer player)
 	rig.Player=null;
 	rig.Active=false;
 	rig.Body=null;
-	rig.Carry.Clear();
+	rig.Carry=default;
 }
 
 private static void ApplyOffsets()
 {
-	var value=ShoulderOffset;
 	if(PlayerRig!=null) PlayerRig.BodyHeadTrackStrength=Offsets?0f:1f;
 	// The unrotated offset is added to every non-null tracked camera on each call.
 	foreach(var camera in rig.Cameras)
-	if(camera!=null) camera.transform.localPosition+=new Vector3((float)value.x,(float)value.y,(float)-value.z);
+	if(camera!=null) camera.transform.localPosition+=new Vector3(ShoulderOffset.x,ShoulderOffset.y,-ShoulderOffset.z);
 }
 
 private static bool BodySpinFrozen(MidenorActor shared)
 {
 	var weapon=shared.WeaponState;
 	// Only these four melee states can freeze body turning.
-	if(weapon is not            (MidenorMeleeWeaponStateReload or MidenorMeleeWeaponStateHolster or MidenorMeleeWeaponStateInteract or MidenorMeleeWeaponStateThrow)) return false;
+	if(weapon is not (MidenorMeleeWeaponStateReload or MidenorMeleeWeaponStateHolster or MidenorMeleeWeaponStateInteract or MidenorMeleeWeaponStateThrow)) return false;
 	var time=Time.time;
 	// Example: a start of 10 s, a postUseLock of 0.5 and a multiplier of 2 freeze turning through
 	// 11.1 s.

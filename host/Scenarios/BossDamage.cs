@@ -8,7 +8,7 @@ namespace Midenor.Host
 {
 	public static partial class Scenarios
 	{
-		/// <summary>Boss health bar (002/019) and damage numbers (009).</summary>
+		/// <summary>Boss health bar and damage numbers.</summary>
 		public static void BossDamage(GameHost host)
 		{
 			ModAPI.OnClientStarted?.Invoke();
