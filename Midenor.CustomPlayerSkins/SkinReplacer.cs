@@ -251,11 +251,11 @@ namespace Midenor.CustomPlayerSkins
         private static int ApplyRenderer(Renderer renderer)
         {
             if (renderer == null) return 0;
-            var shared = (Material[])renderer.sharedMaterials;
+            var shared = renderer.sharedMaterials;
             // renderer.materials returns per-renderer instances, so the property block is set as
             // well. Each copy records the original of the asset in its slot, since an earlier
             // renderer or skin may already have switched that asset before it was copied.
-            var instances = (Material[])renderer.materials;
+            var instances = renderer.materials;
             // The sharedMaterials pass covers the assets the game reuses.
             int applied = ApplyMaterialSlots(renderer, shared, false);
             applied += ApplyMaterialSlots(renderer, instances, true, shared);
