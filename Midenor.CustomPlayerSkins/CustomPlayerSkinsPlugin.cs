@@ -40,11 +40,11 @@ namespace Midenor.CustomPlayerSkins
             if (ids != null)
                 _harmony.Patch(ids, prefix: new HarmonyMethod(typeof(SkinPatches), nameof(SkinPatches.BeforeSetTextureId)));
 
-            var applyClient = AccessTools.Method(typeof(MidenorPlayer), "RefreshActiveModels");
+            var refreshModels = AccessTools.Method(typeof(MidenorPlayer), "RefreshActiveModels");
             // Without this hook, skins are still applied through the player-started event, but not
             // after later model refreshes.
-            if (applyClient == null) LogSource.LogWarning("MidenorPlayer.RefreshActiveModels was not found. The skins are applied when a player spawns.");
-            else _harmony.Patch(applyClient, postfix: new HarmonyMethod(typeof(SkinPatches), nameof(SkinPatches.AfterRefreshModels)));
+            if (refreshModels == null) LogSource.LogWarning("MidenorPlayer.RefreshActiveModels was not found. The skins are applied when a player spawns.");
+            else _harmony.Patch(refreshModels, postfix: new HarmonyMethod(typeof(SkinPatches), nameof(SkinPatches.AfterRefreshModels)));
 
             // The managed method is converted to an Il2Cpp delegate so the game-side event can
             // hold and invoke it.
