@@ -19,13 +19,13 @@ namespace Midenor.CustomDomSkins
         public override void Load()
         {
             Plugin.Log = Log;
-            new global::HarmonyLib.Harmony(PluginGuid).CreateClassProcessor(typeof(DomSkinPatches)).Patch();
+            new Harmony(PluginGuid).CreateClassProcessor(typeof(DomSkinPatches)).Patch();
         }
 
         public override bool Unload()
         {
             // Runs before base.Unload so the originals return while the plugin is still loaded.
-            new global::HarmonyLib.Harmony(PluginGuid).UnpatchSelf();
+            new Harmony(PluginGuid).UnpatchSelf();
             DomSkinReplacer.Restore();
             return base.Unload();
         }

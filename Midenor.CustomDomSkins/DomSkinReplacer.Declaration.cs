@@ -1,6 +1,6 @@
 /*
- * Apply takes a vehicle and Restore takes no arguments; both bodies are empty, so calling either
- * changes no state.
+ * Apply takes a vehicle and Restore takes no arguments; both bodies are in DomSkinReplacer.cs, and
+ * the state they share is in DomSkinReplacer.State.cs.
  */
 using System;
 using UnityEngine;
