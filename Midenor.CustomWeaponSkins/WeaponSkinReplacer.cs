@@ -67,7 +67,7 @@ internal static partial class WeaponSkinReplacer
 
         foreach (var controller in player.AllWeaponMaterialControllers())
         {
-            if (!controller.TryGetT(out MaterialTextureController target) || target.renderer == null)
+            if (!controller.TryCastTo(out MaterialTextureController target) || target.renderer == null)
                 continue;
 
             var material = target.renderer.material;

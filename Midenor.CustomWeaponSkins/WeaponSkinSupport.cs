@@ -135,7 +135,7 @@ internal static class WeaponSkinPlayer
         }
     }
 
-    public static bool TryGetT<T>(this Component component, out T target) where T : class
+    public static bool TryCastTo<T>(this Component component, out T target) where T : class
     {
         target = component == null ? null! : component.TryCast<T>();
         return target != null;
