@@ -124,7 +124,7 @@ internal static class WeaponSkinPlayer
             {
                 var controller = renderer.GetComponent<MaterialTextureController>() ?? renderer.gameObject.AddComponent<MaterialTextureController>();
                 controller.renderer = renderer;
-                return (Component)controller;
+                return controller;
             }).ToList();
 
         public void SetOriginal(MaterialTextureController target, Texture original)
