@@ -24,10 +24,10 @@ public partial class CustomWeaponSkinsPlugin : BasePlugin
         _harmony = new Harmony(PluginGuid);
         // Both SetTexture overloads are patched because callers may pass the property by name or
         // by ID; a null lookup just skips that overload.
-        MethodInfo texture = AccessTools.Method(typeof(Material), "SetTexture", new[] { typeof(string), typeof(Texture) });
-        if (texture != null) _harmony.Patch(texture, prefix: new HarmonyMethod(typeof(WeaponSkinPatches), nameof(WeaponSkinPatches.BeforeSetTexture)));
-        MethodInfo textureId = AccessTools.Method(typeof(Material), "SetTexture", new[] { typeof(int), typeof(Texture) });
-        if (textureId != null) _harmony.Patch(textureId, prefix: new HarmonyMethod(typeof(WeaponSkinPatches), nameof(WeaponSkinPatches.BeforeSetTextureId)));
+        MethodInfo setTexture = AccessTools.Method(typeof(Material), "SetTexture", new[] { typeof(string), typeof(Texture) });
+        if (setTexture != null) _harmony.Patch(setTexture, prefix: new HarmonyMethod(typeof(WeaponSkinPatches), nameof(WeaponSkinPatches.BeforeSetTexture)));
+        MethodInfo setTextureId = AccessTools.Method(typeof(Material), "SetTexture", new[] { typeof(int), typeof(Texture) });
+        if (setTextureId != null) _harmony.Patch(setTextureId, prefix: new HarmonyMethod(typeof(WeaponSkinPatches), nameof(WeaponSkinPatches.BeforeSetTextureId)));
         // The converted delegate is stored so Unload can remove the same instance from the event;
         // a freshly converted delegate would not match and the handler would stay subscribed.
         _onPlayerStarted = DelegateSupport.ConvertDelegate<Il2CppSystem.Action<MidenorPlayer>>((System.Action<MidenorPlayer>)WeaponSkinReplacer.ApplyPlayer);
