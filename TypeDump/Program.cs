@@ -7,25 +7,24 @@ using System.Runtime.InteropServices;
 
 class Program
 {
-    [StructLayout(LayoutKind.Auto)]
     struct DumpContext { public MetadataLoadContext mlc; public string interop; }
     static void Main(string[] args)
     {
-        var e = new DumpContext();
+        var context = new DumpContext();
         // The game's BepInEx folder is given on the command line.
-        e.interop = Path.Combine(args[0], "interop");
+        context.interop = Path.Combine(args[0], "interop");
         string core = Path.Combine(args[0], "core");
         string netDir = RuntimeEnvironment.GetRuntimeDirectory();
         var refs = new List<string>();
-        refs.AddRange(Directory.GetFiles(e.interop, "*.dll"));
+        refs.AddRange(Directory.GetFiles(context.interop, "*.dll"));
         refs.AddRange(Directory.GetFiles(core, "*.dll"));
         refs.AddRange(Directory.GetFiles(netDir, "*.dll"));
         // The resolver can only bind references found in these three folders; a dependency missing
         // from all of them fails when its types are first touched, not here.
-        e.mlc = new MetadataLoadContext(new PathAssemblyResolver(refs));
+        context.mlc = new MetadataLoadContext(new PathAssemblyResolver(refs));
         try
         {
-            var asm = e.mlc.LoadFromAssemblyPath(Path.Combine(e.interop, "MidenorAssembly.dll"));
+            var asm = context.mlc.LoadFromAssemblyPath(Path.Combine(context.interop, "MidenorAssembly.dll"));
             foreach (var t in asm.GetTypes())
             {
                 string[] want = { "EnemyBlockHelper", "NotDamageable", "IDamageable" };
@@ -40,14 +39,14 @@ class Program
                 foreach (var m in t.GetMethods(BindingFlags.Public|BindingFlags.Instance|BindingFlags.DeclaredOnly))
                     if (!m.IsSpecialName) Console.WriteLine("  M " + m.ReturnType.Name + " " + m.Name);
             }
-            DumpType("UnityEngine.UI.dll", "Image", ref e);
-        } finally { e.mlc?.Dispose(); }
+            DumpType("UnityEngine.UI.dll", "Image", ref context);
+        } finally { context.mlc?.Dispose(); }
     }
 
-    static void DumpType(string file, string typeName, ref DumpContext e)
+    static void DumpType(string file, string typeName, ref DumpContext context)
     {
         // Loading the same path again returns the assembly already in the context.
-        var asm = e.mlc.LoadFromAssemblyPath(Path.Combine(e.interop, file));
+        var asm = context.mlc.LoadFromAssemblyPath(Path.Combine(context.interop, file));
         foreach (var t in asm.GetTypes())
         {
             if (t.Name != typeName) continue;
