@@ -34,7 +34,7 @@ public class PeePeePlugin : BasePlugin
     if (Started) return;
     Started = true;
 
-    SceneUnloaded = (UnityAction<Scene>)new Action<Scene>(ClearScene);
+    SceneUnloaded = new Action<Scene>(ClearScene);
     SceneManager.sceneUnloaded += SceneUnloaded;
     ModAPI.OnPlayerStartedClient += PeeInput.Started;
     ModAPI.OnPlayerStoppedClient += PeeInput.Stopped;
