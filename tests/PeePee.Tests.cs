@@ -1,5 +1,6 @@
 using System;
 using FishNet.Managing;
+using FishNet.Transporting;
 using Midenor.Host;
 using PeePeeMod;
 using UnityEngine.SceneManagement;
@@ -46,7 +47,7 @@ namespace Midenor.Tests
 			Frames(10, held: true);
 			var old = Scenarios.PeePeeLastRelayed;
 			Frames(1, held: false);
-			network.TransportManager.SendToClients(1, old);
+			network.TransportManager.SendToClients((byte)Channel.Unreliable, old);
 			Assert.StartsWith("stream=hidden puddles=1", second(""));
 
 			Frames(1, held: true);
