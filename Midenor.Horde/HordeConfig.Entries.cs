@@ -42,7 +42,7 @@ internal static partial class HordeConfig
 
     private static readonly Dictionary<string, bool> _floats = FieldDefs.ToDictionary(f => f.Key, f => f.IsFloat);
     private static readonly Dictionary<string, List<ZoneSettings>> _map = new Dictionary<string, List<ZoneSettings>>();
-    private static GlobalEntries _g;
+    private static GlobalEntries _global;
     internal static ConfigFile Config;
 
     private static ConfigEntry<int> IntEntry(ConfigFile config, string section, FieldDef f)
@@ -53,14 +53,14 @@ internal static partial class HordeConfig
     private static void BindEntries(ConfigFile config)
     {
         Config = config;
-        var global = _g = new GlobalEntries();
-        ConfigEntry<float> GlobalFloat(FieldDef f) { global.All.Add(f.Key); return FloatEntry(config, "Global", f); }
-        ConfigEntry<int> GlobalInt(string key) { global.All.Add(key); return IntEntry(config, "Global", FieldDefs.First(f => f.Key == key)); }
+        _global = new GlobalEntries();
+        ConfigEntry<float> GlobalFloat(FieldDef f) { _global.All.Add(f.Key); return FloatEntry(config, "Global", f); }
+        ConfigEntry<int> GlobalInt(string key) { _global.All.Add(key); return IntEntry(config, "Global", FieldDefs.First(f => f.Key == key)); }
         ConfigEntry<float> GlobalFloatOf(string key) => GlobalFloat(FieldDefs.First(f => f.Key == key));
-        global.PopulationMultiplier = GlobalFloatOf("population"); global.StatMultiplier = GlobalFloatOf("stat"); global.BudgetPopulation = GlobalFloat(BudgetDef);
-        global.MinGroup = GlobalInt("minGroup"); global.MaxGroup = GlobalInt("maxGroup"); global.EliteChance = GlobalInt("elite"); global.SpawnCap = GlobalInt("spawnCap");
-        global.MinDelay = GlobalFloatOf("minDelay"); global.MaxDelay = GlobalFloatOf("maxDelay"); global.DifficultyScale = GlobalFloatOf("difficultyScale");
-        global.SpeedBonus = GlobalFloatOf("speedBonus"); global.Distance = GlobalFloatOf("distance"); global.PlayerBudget = GlobalFloatOf("playerBudget"); global.TriggerRange = GlobalFloatOf("triggerRange");
+        _global.PopulationMultiplier = GlobalFloatOf("population"); _global.StatMultiplier = GlobalFloatOf("stat"); _global.BudgetPopulation = GlobalFloat(BudgetDef);
+        _global.MinGroup = GlobalInt("minGroup"); _global.MaxGroup = GlobalInt("maxGroup"); _global.EliteChance = GlobalInt("elite"); _global.SpawnCap = GlobalInt("spawnCap");
+        _global.MinDelay = GlobalFloatOf("minDelay"); _global.MaxDelay = GlobalFloatOf("maxDelay"); _global.DifficultyScale = GlobalFloatOf("difficultyScale");
+        _global.SpeedBonus = GlobalFloatOf("speedBonus"); _global.Distance = GlobalFloatOf("distance"); _global.PlayerBudget = GlobalFloatOf("playerBudget"); _global.TriggerRange = GlobalFloatOf("triggerRange");
 
         _map.Clear();
         foreach (var d in Districts)

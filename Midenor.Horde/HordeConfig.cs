@@ -15,8 +15,8 @@ internal static partial class HordeConfig
     /// <summary>
     /// These read the global entries raw, without the clamp at zero that Population and Stat apply.
     /// </summary>
-    public static float GlobalPopulation => _g.PopulationMultiplier.Value;
-    public static float GlobalStat => _g.StatMultiplier.Value;
+    public static float GlobalPopulation => _global.PopulationMultiplier.Value;
+    public static float GlobalStat => _global.StatMultiplier.Value;
 
     private sealed class FieldDef
     {
@@ -55,9 +55,9 @@ internal static partial class HordeConfig
         config.SettingChanged += (s, e) =>
         {
             // Fires for each changed entry, but only an entry outside the Global section whose key
-            // appears in _g.All triggers a full reapply.
+            // appears in _global.All triggers a full reapply.
             if (e.ChangedSetting.Definition.Section != "Global" &&
-                _g.All.Contains(e.ChangedSetting.Definition.Key)) HordeRebalance.ApplyAll();
+                _global.All.Contains(e.ChangedSetting.Definition.Key)) HordeRebalance.ApplyAll();
         };
     }
 
@@ -69,7 +69,7 @@ internal static partial class HordeConfig
         if (TryZone(zone, out s) && s.Override.Value)
             return Mathf.Max(0f, _floats["population"] ? s.Floats["population"].Value
                                                        : s.Ints["population"].Value);
-        return Mathf.Max(0f, _g.PopulationMultiplier.Value);
+        return Mathf.Max(0f, _global.PopulationMultiplier.Value);
     }
     public static float Stat(SpawnZone zone)
     {
@@ -77,17 +77,17 @@ internal static partial class HordeConfig
         if (TryZone(zone, out s) && s.Override.Value)
             return Mathf.Max(0f, _floats["stat"] ? s.Floats["stat"].Value
                                                  : s.Ints["stat"].Value);
-        return Mathf.Max(0f, _g.StatMultiplier.Value);
+        return Mathf.Max(0f, _global.StatMultiplier.Value);
     }
     public static float BudgetPopulation()
     {
-        return Mathf.Max(0f, _g.BudgetPopulation.Value);
+        return Mathf.Max(0f, _global.BudgetPopulation.Value);
     }
     public static void CollectStats(List<float> into)
     {
         // Adds the global stat first, then the stat of each overridden zone in map order, all
         // unclamped. With two overridden zones the list gains three values.
-        into.Add(_g.StatMultiplier.Value);
+        into.Add(_global.StatMultiplier.Value);
         foreach (var d in _map)
             foreach (var s in d.Value)
             {
@@ -104,10 +104,10 @@ internal static partial class HordeConfig
         if (TryZone(zone, out s) && s.Override.Value) return s.Ints[key].Value;
         switch (key)
         {
-            case "minGroup":   return _g.MinGroup.Value;
-            case "maxGroup":   return _g.MaxGroup.Value;
-            case "elite":      return _g.EliteChance.Value;
-            case "spawnCap":   return _g.SpawnCap.Value;
+            case "minGroup":   return _global.MinGroup.Value;
+            case "maxGroup":   return _global.MaxGroup.Value;
+            case "elite":      return _global.EliteChance.Value;
+            case "spawnCap":   return _global.SpawnCap.Value;
             default:           return 0;
         }
     }
@@ -117,13 +117,13 @@ internal static partial class HordeConfig
         if (TryZone(zone, out s) && s.Override.Value) return s.Floats[key].Value;
         switch (key)
         {
-            case "minDelay":        return _g.MinDelay.Value;
-            case "maxDelay":        return _g.MaxDelay.Value;
-            case "difficultyScale": return _g.DifficultyScale.Value;
-            case "speedBonus":      return _g.SpeedBonus.Value;
-            case "distance":        return _g.Distance.Value;
-            case "playerBudget":    return _g.PlayerBudget.Value;
-            case "triggerRange":    return _g.TriggerRange.Value;
+            case "minDelay":        return _global.MinDelay.Value;
+            case "maxDelay":        return _global.MaxDelay.Value;
+            case "difficultyScale": return _global.DifficultyScale.Value;
+            case "speedBonus":      return _global.SpeedBonus.Value;
+            case "distance":        return _global.Distance.Value;
+            case "playerBudget":    return _global.PlayerBudget.Value;
+            case "triggerRange":    return _global.TriggerRange.Value;
         }
         return 0f;
     }
