@@ -5,8 +5,6 @@ using BepInEx.Logging;
 using BepInEx.Unity.IL2CPP;
 using Il2CppInterop.Runtime.Injection;
 using Midenor.Modding;
-using UnityAction = Il2CppSystem.Action;
-using UnityAction1 = Il2CppSystem.Action<MidenorPlayer>;
 using UnityEngine;
 using Object = UnityEngine.Object;
 
@@ -28,10 +26,10 @@ public class MinimapPlugin : BasePlugin
     internal static ConfigEntry<float> MarkerSize = null!;
     internal static MidenorPlayer? LocalPlayer;
 
-    private static UnityAction? _onClientStarted;
-    private static UnityAction? _onClientStopped;
-    private static UnityAction1? _onPlayerStarted;
-    private static UnityAction1? _onPlayerStopped;
+    private static Il2CppSystem.Action? _onClientStarted;
+    private static Il2CppSystem.Action? _onClientStopped;
+    private static Il2CppSystem.Action<MidenorPlayer>? _onPlayerStarted;
+    private static Il2CppSystem.Action<MidenorPlayer>? _onPlayerStopped;
 
     public override void Load()
     {
@@ -128,8 +126,8 @@ public class MinimapPlugin : BasePlugin
 
     internal static MidenorPlayer? FindLocalPlayer() => LocalPlayer;
 
-    private static UnityAction ToIl2Cpp(System.Action action)
-        => Il2CppInterop.Runtime.DelegateSupport.ConvertDelegate<UnityAction>(action);
+    private static Il2CppSystem.Action ToIl2Cpp(System.Action action)
+        => Il2CppInterop.Runtime.DelegateSupport.ConvertDelegate<Il2CppSystem.Action>(action);
     private static Il2CppSystem.Action<T> ToIl2Cpp<T>(System.Action<T> action)
         => Il2CppInterop.Runtime.DelegateSupport.ConvertDelegate<Il2CppSystem.Action<T>>(action);
 }
